@@ -1,0 +1,33 @@
+using UnityEngine;
+
+public class JataTest : MonoBehaviour {
+	// Use this for initialization
+	void Start () {
+        // Builds a small sample level and logs its pretty-printed JSON to show the serialized
+        // layout.
+        var level = new LevelJata();
+        level.cameraFollow = 0;
+
+        level.helicopter = new EntityJata()
+        {
+            rotation = 0,
+        };
+
+        // Only the fields set here differ from the defaults in the output.
+        level.traps = new TrapJata[2];
+        level.traps[0] = new TrapJata()
+        {
+            type = "vulcano"
+        };
+        level.traps[1] = new TrapJata()
+        {
+            type = "steam"
+        };
+        Debug.Log(JsonUtility.ToJson(level,true));
+    }
+	
+	// Update is called once per frame
+	void Update () {
+		
+	}
+}

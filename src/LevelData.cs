@@ -1,0 +1,28 @@
+using UnityEngine;
+using System;
+[CreateAssetMenu(menuName = "MyData/LevelData")]
+public class LevelData : ScriptableObject {
+	public LevelDataItem[] datas;
+
+	public void Refresh() {
+		if (datas == null) { return; }
+		for (int i = 0; i < datas.Length; i++) {
+			LevelDataItem item = datas[i];
+			if (item == null || item.txt == null) { continue; }
+			string name = item.txt.name;
+			item.name = name;
+			string name2 = name;
+			// Assumes asset names have a 5-character prefix followed by a number; anything else
+			// makes int.Parse throw.
+			name2 = name2.Substring(5);
+			item.levelIdx = int.Parse(name2);
+		}
+	}
+}
+
+[Serializable]
+public class LevelDataItem {
+	[HideInInspector] public string name;
+	[HideInInspector] public int levelIdx;
+	public TextAsset txt;
+}
