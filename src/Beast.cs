@@ -545,7 +545,7 @@ public class Beast : MonoBehaviour, IRestart {
                 transform.position = cave.other.transform.position;
                 agent.FindPath();
             }
-            if (raft && raft.state == Raft.State.docking) {
+            if (raft && raft.state == Raft.State.idle) {
                 raft.Sail(this);
             }
         }

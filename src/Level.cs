@@ -297,10 +297,10 @@ public class Level : MonoBehaviour,IRestart
       int currentLevel = G.levelManager.GetCurrentLevelIdx();
         bool willShowUnlockPage = false;
         // index is -1 for levels not in the list; the skin type is then never used. Even positions
-        // in the list offer a human skin, odd ones a dog skin.
+        // in the list offer a rescuer skin, odd ones a helicopter skin.
         int index = Array.IndexOf(UnlockPage.ShowSellLevelIdxs, currentLevel);
         bool showSell = index >= 0;
-        SkinType skinType = (index % 2 == 0) ? SkinType.human : SkinType.dog;
+        SkinType skinType = (index % 2 == 0) ? SkinType.Rescuer : SkinType.Heli;
         if (showSell)
         {
           // The sell page appears only if a locked skin of that type is found.

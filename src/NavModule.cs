@@ -344,7 +344,7 @@ public class NavModule : MonoBehaviour
 
         Raft raft = G.team.raft;
         if (raft) {
-            if (raft.state == Raft.State.inactive) {
+            if (raft.state == Raft.State.idle) {
                 raft.OnBoard();
             }
             else if (raft.state == Raft.State.ready) {
@@ -390,7 +390,7 @@ public class NavModule : MonoBehaviour
 
         Raft raft = G.team.raft;
         if (raft) {
-            if (raft.state == Raft.State.inactive) {
+            if (raft.state == Raft.State.idle) {
                 raft.OnBoard();
             }
             else if (raft.state == Raft.State.ready) {

@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.AI;
+
+/// <summary>
+/// Keeps a runtime NavMesh built from the enabled NavMeshSourceTag meshes inside a box of the given
+/// size around tracked (this object when unset). It is rebuilt after the frame's Update every
+/// updateInterval seconds (0: every frame), so painted ground joins the NavMesh, and
+/// onNavMeshUpdate is called after each rebuild.
+/// </summary>
+public class LocalNavMeshBuilder : MonoBehaviour
+{
+    public Transform tracked;
+    public Vector3 size = new Vector3(200f, 20f, 200f);
+    public float updateInterval = 0f;
+
+    /// <summary>
+    /// Called after each rebuild; PaintModule counts these to re-plan once the painted ground is in.
+    /// </summary>
+    public Action onNavMeshUpdate;
+
+    private NavMeshData navMeshData;
+    private NavMeshDataInstance instance;
+    private List<NavMeshBuildSource> sources = new List<NavMeshBuildSource>();
+    private float updateTick;
+
+    void OnEnable ()
+    {
+        if (!navMeshData) {
+            navMeshData = new NavMeshData();
+        }
+        instance = NavMesh.AddNavMeshData(navMeshData);
+        updateTick = 0;
+        UpdateNavMesh();
+    }
+
+    void OnDisable ()
+    {
+        instance.Remove();
+    }
+
+    void LateUpdate ()
+    {
+        updateTick += Time.deltaTime;
+        if (updateTick >= updateInterval) {
+            updateTick = 0;
+            UpdateNavMesh();
+        }
+    }
+
+    /// <summary>
+    /// Rebuilds the NavMesh from the current sources at once, then calls onNavMeshUpdate.
+    /// </summary>
+    public void UpdateNavMesh ()
+    {
+        NavMeshSourceTag.Collect(sources);
+        NavMeshBuildSettings settings = NavMesh.GetSettingsByID(0);
+        NavMeshBuilder.UpdateNavMeshData(navMeshData, settings, sources, GetBounds());
+
+        onNavMeshUpdate?.Invoke();
+    }
+
+    Bounds GetBounds ()
+    {
+        Vector3 center = tracked ? tracked.position : transform.position;
+        return new Bounds(center, size);
+    }
+}

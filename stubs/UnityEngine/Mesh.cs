@@ -1,0 +1,89 @@
+// Stand-in for UnityEngine.Mesh and MeshFilter: keeps vertices, triangles, UVs, normals and
+// bounds (used by MeshCollider and the NavMesh build); nothing is drawn.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed class Mesh : Object
+    {
+        internal Vector3[] verts = new Vector3[0];
+        internal int[] tris = new int[0];
+        internal Vector2[] uvs = new Vector2[0];
+        internal Vector3[] normals = new Vector3[0];
+        internal Bounds bounds;
+
+        public Vector3[] vertices
+        {
+            get { return (Vector3[])verts.Clone(); }
+            set { verts = (Vector3[])value.Clone(); RecalculateBounds(); }
+        }
+
+        public int[] triangles
+        {
+            get { return (int[])tris.Clone(); }
+            set { tris = (int[])value.Clone(); }
+        }
+
+        public Vector2[] uv
+        {
+            get { return (Vector2[])uvs.Clone(); }
+            set { uvs = (Vector2[])value.Clone(); }
+        }
+
+        public void Clear()
+        {
+            verts = new Vector3[0];
+            tris = new int[0];
+            uvs = new Vector2[0];
+            normals = new Vector3[0];
+            bounds = new Bounds();
+        }
+
+        public void RecalculateBounds()
+        {
+            if (verts.Length == 0)
+            {
+                bounds = new Bounds();
+                return;
+            }
+            var b = new Bounds(verts[0], Vector3.zero);
+            foreach (var v in verts)
+            {
+                b.Encapsulate(v);
+            }
+            bounds = b;
+        }
+
+        public void SetVertices(List<Vector3> inVertices)
+        {
+            verts = inVertices.ToArray();
+            RecalculateBounds();
+        }
+
+        public void SetTriangles(List<int> inTriangles, int submesh)
+        {
+            tris = inTriangles.ToArray();
+        }
+
+        public void SetUVs(int channel, List<Vector2> inUVs)
+        {
+            uvs = inUVs.ToArray();
+        }
+
+        public void SetNormals(List<Vector3> inNormals)
+        {
+            normals = inNormals.ToArray();
+        }
+    }
+
+    public sealed class MeshFilter : Component
+    {
+        Mesh _mesh;
+
+        public Mesh mesh
+        {
+            get { return _mesh; }
+            set { _mesh = value; }
+        }
+    }
+}

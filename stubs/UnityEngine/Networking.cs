@@ -1,0 +1,184 @@
+// Stand-in for UnityEngine.Networking (UnityWebRequest, UnityWebRequestTexture, DownloadHandler,
+// DownloadHandlerTexture, UnityWebRequestAsyncOperation): only file:// URLs are served, from disk;
+// every other host is unreachable. A sent request is complete, so a coroutine resumes next frame.
+using System;
+using System.IO;
+
+namespace UnityEngine.Networking
+{
+    public class UnityWebRequest
+    {
+        internal const string CannotConnect = "Cannot connect to destination host";
+        internal const string CannotResolve = "Cannot resolve destination host";
+
+        internal readonly string url;
+        internal bool sent;
+        bool m_IsNetworkError;
+        string m_Error;
+        readonly DownloadHandler m_DownloadHandler;
+
+        internal UnityWebRequest(string url, DownloadHandler handler)
+        {
+            this.url = url;
+            m_DownloadHandler = handler;
+        }
+
+        public static UnityWebRequest Get(string uri)
+        {
+            return new UnityWebRequest(uri, new DownloadHandler());
+        }
+
+        public bool isNetworkError
+        {
+            get { return m_IsNetworkError; }
+        }
+
+        public bool isHttpError
+        {
+            get { return false; }
+        }
+
+        public string error
+        {
+            get { return m_Error; }
+        }
+
+        public DownloadHandler downloadHandler
+        {
+            get { return m_DownloadHandler; }
+        }
+
+        public UnityWebRequestAsyncOperation SendWebRequest()
+        {
+            if (sent)
+            {
+                throw new InvalidOperationException("UnityWebRequest has already been sent; its field cannot be altered");
+            }
+            sent = true;
+            string path = LocalPath(url);
+            if (path == null)
+            {
+                Fail(CannotResolve);
+            }
+            else if (!File.Exists(path))
+            {
+                Fail(CannotConnect);
+            }
+            else
+            {
+                try
+                {
+                    m_DownloadHandler.data = File.ReadAllBytes(path);
+                }
+                catch (Exception)
+                {
+                    Fail(CannotConnect);
+                }
+            }
+            return new UnityWebRequestAsyncOperation(this) { isDone = true };
+        }
+
+        void Fail(string message)
+        {
+            m_IsNetworkError = true;
+            m_Error = message;
+            m_DownloadHandler.data = null;
+        }
+
+        /// <summary>
+        /// The file path of a file:// URL ("file:///abs/path", "file:///C:/dir", "file://C:/dir"), or
+        /// null for any other scheme.
+        /// </summary>
+        internal static string LocalPath(string url)
+        {
+            const string scheme = "file://";
+            if (url == null || !url.StartsWith(scheme, StringComparison.OrdinalIgnoreCase))
+            {
+                return null;
+            }
+            string path = url.Substring(scheme.Length);
+            if (path.StartsWith("localhost/", StringComparison.OrdinalIgnoreCase))
+            {
+                path = path.Substring("localhost".Length);
+            }
+            // "/C:/dir" (drive letter after the third slash) is a Windows path.
+            if (path.Length >= 3 && path[0] == '/' && char.IsLetter(path[1]) && path[2] == ':')
+            {
+                path = path.Substring(1);
+            }
+            if (!File.Exists(path) && path.Contains("%"))
+            {
+                string unescaped = Uri.UnescapeDataString(path);
+                if (File.Exists(unescaped))
+                {
+                    path = unescaped;
+                }
+            }
+            return path;
+        }
+    }
+
+    public static class UnityWebRequestTexture
+    {
+        public static UnityWebRequest GetTexture(string uri)
+        {
+            return new UnityWebRequest(uri, new DownloadHandlerTexture());
+        }
+    }
+
+    public class DownloadHandler
+    {
+        /// <summary>The downloaded bytes (null before the request is sent or after an error).</summary>
+        internal byte[] data;
+
+        internal DownloadHandler()
+        {
+        }
+
+        public string text
+        {
+            get { return data == null ? null : TextAsset.Decode(data); }
+        }
+    }
+
+    public class DownloadHandlerTexture : DownloadHandler
+    {
+        [NonSerialized]
+        Texture2D m_Texture;
+        [NonSerialized]
+        bool m_Decoded;
+
+        internal DownloadHandlerTexture()
+        {
+        }
+
+        /// <summary>The decoded texture (the same one on every call); null when the data is not an image.</summary>
+        public static Texture2D GetContent(UnityWebRequest www)
+        {
+            if (www == null)
+            {
+                throw new ArgumentNullException(nameof(www));
+            }
+            if (!(www.downloadHandler is DownloadHandlerTexture handler))
+            {
+                throw new InvalidOperationException("The UnityWebRequest has no DownloadHandlerTexture.");
+            }
+            if (!handler.m_Decoded && handler.data != null)
+            {
+                handler.m_Decoded = true;
+                handler.m_Texture = Texture2D.FromPng(handler.data, "");
+            }
+            return handler.m_Texture;
+        }
+    }
+
+    public class UnityWebRequestAsyncOperation : AsyncOperation
+    {
+        internal readonly UnityWebRequest webRequest;
+
+        internal UnityWebRequestAsyncOperation(UnityWebRequest request)
+        {
+            webRequest = request;
+        }
+    }
+}
