@@ -31,12 +31,12 @@ public class AttackRange : MonoBehaviour
 
         verts[0] = Vector3.zero;
 
-        for (int i = 1; i < triangleCount; i++)
+        for (int i = 1; i < triangleCount + 2; i++)
         {
             // The angle per step. For example, 120 / 24 = 5 degrees, and the fan is centred on
             // forward, from -60 to +60.
             float dec = angle / triangleCount;
-            verts[i] = Quaternion.Euler(0, dec * i - angle * 0.5f, 0) * Vector3.forward * radius;
+            verts[i] = Quaternion.Euler(0, dec * (i - 1) - angle * 0.5f, 0) * Vector3.forward * radius;
         }
 
         for (int i = 0; i < triangleCount; i++)

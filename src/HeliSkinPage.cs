@@ -90,9 +90,7 @@ public class HeliSkinPage : MonoBehaviour
 
     void Update()
     {
-        // Once freeBtn is disabled, this line never turns it back on, because it only ANDs the
-        // current value.
-        freeBtn.enabled = freeBtn.enabled && !isUnlocking;
+        freeBtn.enabled = !isUnlocking;
         bool showRandom = !isAllUnlocked;
         bool showFree = !isAllUnlocked;
         bool showTimer = !isAllUnlocked;

@@ -108,16 +108,16 @@ public class Record
     }
 
     /// <summary>
-    /// Returns true for every index, so every count over 9 skins is 9.
+    /// Whether bit index of the unlock mask is set.
     /// </summary>
     public bool IsUnlockRescuerSkin(int index)
     {
-        return true;
+        return (unlockRescuerSkin & (1 << index)) != 0;
     }
 
     public bool IsUnlockHeliSkin(int index)
     {
-        return true;
+        return (unlockHeliSkin & (1 << index)) != 0;
     }
 
     public int GetUnlockRescuerSkinCount()

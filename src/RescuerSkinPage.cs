@@ -90,8 +90,7 @@ public class RescuerSkinPage : MonoBehaviour
     void Update()
     {
         var isMobilePlatform = Application.isMobilePlatform;
-        // &= can only turn the button off; nothing in this class turns it back on.
-        freeBtn.enabled &= !isUnlocking;
+        freeBtn.enabled = !isUnlocking;
 
         bool showPurchaseBtn = !isAllUnlocked;
         bool showFreeBtn = !isAllUnlocked;

@@ -39,8 +39,8 @@ public class SteamArea : MonoBehaviour, IRestart
         foreach (var img in imgs)
         {
             Vector3 p = img.transform.position;
-            // This sets only a local copy, so the images themselves do not move.
             p.y = -0.49f;
+            img.transform.position = p;
         }
     }
 

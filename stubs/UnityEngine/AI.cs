@@ -920,10 +920,12 @@ namespace UnityEngine.AI
             float tMaxX = sx > 0 ? (x0 + (i + 1) * cell - p.x) / ddx : sx < 0 ? (x0 + i * cell - p.x) / ddx : float.PositiveInfinity;
             float tMaxZ = sz > 0 ? (z0 + (k + 1) * cell - p.z) / ddz : sz < 0 ? (z0 + k * cell - p.z) / ddz : float.PositiveInfinity;
             int guard = Math.Abs(ti - i) + Math.Abs(tk - k) + 4;
+            // A line that passes within 1% of a cell of a cell corner counts as passing through the corner.
+            float tieT = cell * 0.01f / (float)Math.Sqrt(ddx * ddx + ddz * ddz);
             while ((i != ti || k != tk) && guard-- > 0)
             {
                 int d;
-                if (Math.Abs(tMaxX - tMaxZ) < 1e-6f)
+                if (Math.Abs(tMaxX - tMaxZ) <= tieT)
                 {
                     i += sx;
                     k += sz;
@@ -1004,6 +1006,13 @@ namespace UnityEngine.AI
                 anchor = next;
             }
             MergeTurns(corners);
+            for (int i = corners.Count - 2; i >= 1; i--)
+            {
+                if ((corners[i] - corners[i + 1]).magnitude < cell * 0.01f)
+                {
+                    corners.RemoveAt(i);
+                }
+            }
             return corners.ToArray();
         }
 
@@ -1030,12 +1039,21 @@ namespace UnityEngine.AI
                     float cx0 = x0 + (c % nx) * cell, cz0 = z0 + (c / nx) * cell;
                     float bestLen = (p - prev).magnitude + (next - p).magnitude;
                     var best = p;
-                    for (int j = 0; j < 4; j++)
+                    float e = cell * 1e-3f;
+                    for (int j = 0; j < 16; j++)
                     {
-                        var v = new Vector3(cx0 + ((j & 1) == 0 ? 0f : cell), center.y, cz0 + ((j & 2) == 0 ? 0f : cell));
-                        var w = v + (center - v) * 1e-3f;
+                        // Corner j / 4 of the cell, nudged off it diagonally by (j % 4).
+                        int v = j >> 2;
+                        var w = new Vector3(cx0 + ((v & 1) == 0 ? 0f : cell) + ((j & 1) == 0 ? e : -e), center.y,
+                            cz0 + ((v & 2) == 0 ? 0f : cell) + ((j & 2) == 0 ? e : -e));
+                        int wc = CellAt(w.x, w.z);
+                        if (!Walkable(wc))
+                        {
+                            continue;
+                        }
+                        w.y = height[wc];
                         float len = (w - prev).magnitude + (next - w).magnitude;
-                        if (len < bestLen - 1e-6f && LineOfSight(prev, w) && LineOfSight(w, next))
+                        if (len < bestLen - 1e-5f && LineOfSight(prev, w) && LineOfSight(w, next))
                         {
                             bestLen = len;
                             best = w;
@@ -1045,7 +1063,7 @@ namespace UnityEngine.AI
                 }
                 for (int i = 1; i + 1 < corners.Count;)
                 {
-                    if (LineOfSight(corners[i - 1], corners[i + 1]))
+                    if ((corners[i] - corners[i - 1]).magnitude < cell * 0.01f || LineOfSight(corners[i - 1], corners[i + 1]))
                     {
                         corners.RemoveAt(i);
                     }

@@ -419,7 +419,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (probe.aabb.Intersects(shape.aabb) && WorldShape.Overlap(probe, shape))
+                if (WorldShape.BoundsTouch(ref probe, ref shape) && WorldShape.Overlap(probe, shape))
                 {
                     results[count++] = c;
                 }
@@ -451,9 +451,11 @@ namespace UnityEngine
         /// <summary>One physics step: finds the overlapping pairs and sends the contact messages.</summary>
         internal static void Step()
         {
-            var entries = new List<Entry>();
+            var live = LiveColliders();
+            var entries = new Entry[live.Count];
+            int count = 0;
             var bodies = new List<int>();
-            foreach (var c in LiveColliders())
+            foreach (var c in live)
             {
                 if (!c.GetShape(out var shape))
                 {
@@ -462,30 +464,30 @@ namespace UnityEngine
                 var rb = c.attachedRigidbody;
                 if (rb != null)
                 {
-                    bodies.Add(entries.Count);
+                    bodies.Add(count);
                 }
-                entries.Add(new Entry { collider = c, body = rb, shape = shape });
+                entries[count++] = new Entry { collider = c, body = rb, shape = shape };
             }
 
             var now = new List<Contact>();
             var seen = new HashSet<long>();
             foreach (int di in bodies)
             {
-                var d = entries[di];
-                for (int ei = 0; ei < entries.Count; ei++)
+                ref Entry d = ref entries[di];
+                for (int ei = 0; ei < count; ei++)
                 {
                     if (ei == di)
                     {
                         continue;
                     }
-                    var e = entries[ei];
+                    ref Entry e = ref entries[ei];
                     if (e.body != null && (ReferenceEquals(e.body, d.body) || e.collider.id < d.collider.id))
                     {
                         // Same body (compound colliders never touch each other), or a body pair
                         // that is handled from the other side.
                         continue;
                     }
-                    if (!d.shape.aabb.Intersects(e.shape.aabb) || !WorldShape.Overlap(d.shape, e.shape))
+                    if (!WorldShape.BoundsTouch(ref d.shape, ref e.shape) || !WorldShape.Overlap(d.shape, e.shape))
                     {
                         continue;
                     }
@@ -622,6 +624,14 @@ namespace UnityEngine
         internal Vector3 az;
         internal Vector3 half;
         internal Bounds aabb;
+
+        /// <summary>Whether the world bounds of the two shapes touch.</summary>
+        internal static bool BoundsTouch(ref WorldShape a, ref WorldShape b)
+        {
+            Vector3 ac = a.aabb.center, ae = a.aabb.extents, bc = b.aabb.center, be = b.aabb.extents;
+            return Math.Abs(ac.x - bc.x) <= ae.x + be.x && Math.Abs(ac.y - bc.y) <= ae.y + be.y
+                && Math.Abs(ac.z - bc.z) <= ae.z + be.z;
+        }
 
         internal static WorldShape Sphere(Vector3 c, float r)
         {
@@ -768,8 +778,13 @@ namespace UnityEngine
         /// <summary>Distance from segment a-b to this box (the distance is convex along the segment).</summary>
         float SegmentDistanceToBox(Vector3 a, Vector3 b)
         {
+            float da = DistanceToBox(a), db = DistanceToBox(b);
+            if (da == 0f || db == 0f)
+            {
+                return 0f;
+            }
             float lo = 0f, hi = 1f;
-            for (int i = 0; i < 48; i++)
+            for (int i = 0; i < 30; i++)
             {
                 float m1 = lo + (hi - lo) / 3f;
                 float m2 = hi - (hi - lo) / 3f;
@@ -783,7 +798,7 @@ namespace UnityEngine
                 }
             }
             float best = DistanceToBox(Vector3.Lerp(a, b, (lo + hi) * 0.5f));
-            return Math.Min(best, Math.Min(DistanceToBox(a), DistanceToBox(b)));
+            return Math.Min(best, Math.Min(da, db));
         }
 
         /// <summary>Oriented boxes by the separating axis test (15 axes).</summary>
