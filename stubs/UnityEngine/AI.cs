@@ -1,10 +1,10 @@
 // Stand-in for UnityEngine.AI, plain and headless: the runtime NavMesh building API (NavMeshBuilder,
 // NavMeshData, NavMeshBuildSource, NavMeshBuildSettings, NavMesh.AddNavMeshData) rasterises the
 // up-facing triangles of the source meshes into a walkable height grid in world space; NavMeshAgent
-// .CalculatePath runs A* over that grid and NavMesh.SamplePosition finds the nearest walkable point.
+// .CalculatePath searches that grid (jump point search, A* on uneven floors), pulls the route straight
+// to its turning points, and NavMesh.SamplePosition finds the nearest walkable point.
 using System;
 using System.Collections.Generic;
-using UnityEngine.StandIn;
 
 namespace UnityEngine.AI
 {
@@ -119,7 +119,7 @@ namespace UnityEngine.AI
 
     /// <summary>
     /// Build settings: maximum walkable slope (degrees), step height between neighbouring cells, and the
-    /// grid cell size. Zero values stand for the defaults (45, 0.75, 0.1). There is no agent radius: the
+    /// grid cell size. Zero values stand for the defaults (45, 0.75, 0.8/12). There is no agent radius: the
     /// walkable area is not eroded.
     /// </summary>
     public struct NavMeshBuildSettings
@@ -146,14 +146,10 @@ namespace UnityEngine.AI
         public Quaternion rotation { get; set; }
     }
 
+    /// <summary>A loaded NavMeshData (from NavMesh.AddNavMeshData); Remove unloads it.</summary>
     public struct NavMeshDataInstance
     {
         internal int id;
-
-        public bool valid
-        {
-            get { return id != 0 && NavMesh.IsLoaded(id); }
-        }
 
         public void Remove()
         {
@@ -242,11 +238,6 @@ namespace UnityEngine.AI
             return false;
         }
 
-        internal static bool IsLoaded(int id)
-        {
-            return loaded.Exists(p => p.Key == id);
-        }
-
         internal static void Unload(int id)
         {
             loaded.RemoveAll(p => p.Key == id);
@@ -292,12 +283,14 @@ namespace UnityEngine.AI
     /// <summary>
     /// The walkable area as a grid of square cells in the world XZ plane (cells aligned to multiples of the
     /// cell size). A cell is walkable when its centre lies under an up-facing source triangle; it keeps the
-    /// height of the highest such triangle there (one floor per cell). Neighbouring cells, diagonals
-    /// included, connect when their heights differ by at most the climb.
+    /// height of the highest such triangle there (one floor per cell). Neighbouring cells connect when
+    /// their heights differ by at most the climb; a diagonal step also needs both cells beside it.
     /// </summary>
     internal sealed class NavGrid
     {
-        internal const float defaultCell = 0.1f;
+        // Half a pixel of the game's level maps (0.8 / 12): features one map pixel wide stay connected
+        // through their edges and are not crossed through a corner.
+        internal const float defaultCell = 0.8f / 12f;
         internal const float defaultSlope = 45f;
         internal const float defaultClimb = 0.75f;
         const int maxCells = 8 * 1024 * 1024;
@@ -312,8 +305,10 @@ namespace UnityEngine.AI
         internal int nz;
         internal float[] height;   // NaN: not walkable
         internal int[] component;  // connected area of each walkable cell, -1 elsewhere
-        byte[] links;              // bit d: the cell steps to its neighbour in direction d
+        byte[] links;              // bit d: a route may step to the neighbour in direction d
+        byte[] steps;              // bit d: the neighbour in direction d is walkable within the climb
         int[] offset;              // index offset of the neighbour in each direction
+        bool uniform;              // every two neighbouring walkable cells step to each other (a flat floor)
 
         // A* scratch, reused between searches.
         float[] gScore;
@@ -594,6 +589,8 @@ namespace UnityEngine.AI
                 offset[d] = dz[d] * nx + dx[d];
             }
             links = new byte[n];
+            steps = new byte[n];
+            uniform = true;
             for (int k = 0; k < nz; k++)
             {
                 for (int i = 0; i < nx; i++)
@@ -616,6 +613,24 @@ namespace UnityEngine.AI
                         if (!float.IsNaN(nh) && Math.Abs(nh - h) <= climb + 1e-4f)
                         {
                             mask |= 1 << d;
+                        }
+                    }
+                    steps[c] = (byte)mask;
+                    for (int d = 0; d < 8 && uniform; d++)
+                    {
+                        int ni = i + dx[d], nk = k + dz[d];
+                        if ((mask & (1 << d)) == 0 && W(ni, nk))
+                        {
+                            uniform = false;
+                        }
+                    }
+                    // A diagonal step needs both cells beside it: no cutting through a pinch where two
+                    // areas only touch at a cell corner.
+                    for (int d = 4; d < 8; d++)
+                    {
+                        if ((mask & (1 << Ortho(d, true))) == 0 || (mask & (1 << Ortho(d, false))) == 0)
+                        {
+                            mask &= ~(1 << d);
                         }
                     }
                     links[c] = (byte)mask;
@@ -667,12 +682,6 @@ namespace UnityEngine.AI
             return idx >= 0 && idx < height.Length && !float.IsNaN(height[idx]);
         }
 
-        /// <summary>The walkable neighbour of cell c in direction d that can be stepped to, or -1.</summary>
-        int Neighbour(int c, int d)
-        {
-            return (links[c] & (1 << d)) != 0 ? c + offset[d] : -1;
-        }
-
         internal int CellAt(float x, float z)
         {
             int i = (int)Math.Floor((x - x0) / cell), k = (int)Math.Floor((z - z0) / cell);
@@ -704,7 +713,7 @@ namespace UnityEngine.AI
         {
             cellIdx = -1;
             point = p;
-            if (height.Length == 0 || float.IsNaN(p.x) || float.IsInfinity(p.x) || float.IsNaN(p.z) || float.IsInfinity(p.z))
+            if (height.Length == 0 || !float.IsFinite(p.x) || !float.IsFinite(p.y) || !float.IsFinite(p.z))
             {
                 return false;
             }
@@ -894,6 +903,225 @@ namespace UnityEngine.AI
             return top;
         }
 
+        bool W(int i, int k)
+        {
+            return i >= 0 && k >= 0 && i < nx && k < nz && !float.IsNaN(height[k * nx + i]);
+        }
+
+        /// <summary>
+        /// Jump point search (grid without corner cutting): A* over the cells where the route may have to
+        /// turn; the jump points are then joined cell by cell into the same kind of route as Search's.
+        /// </summary>
+        List<int> SearchJumpPoints(int start, int goal)
+        {
+            int n = height.Length;
+            if (gScore == null || gScore.Length != n)
+            {
+                gScore = new float[n];
+                parent = new int[n];
+                stamp = new int[n];
+                closedStamp = new int[n];
+                heapCell = new int[64];
+                heapKey = new float[64];
+                searchId = 0;
+            }
+            searchId++;
+            heapCount = 0;
+            int gi = goal % nx, gk = goal / nx;
+            gScore[start] = 0f;
+            parent[start] = -1;
+            stamp[start] = searchId;
+            Push(start, Heuristic(start, gi, gk));
+            var dirs = new List<int>(8);
+            while (heapCount > 0)
+            {
+                int c = Pop();
+                if (c == goal)
+                {
+                    break;
+                }
+                if (closedStamp[c] == searchId)
+                {
+                    continue;
+                }
+                closedStamp[c] = searchId;
+                int ci = c % nx, ck = c / nx;
+                PrunedDirections(c, parent[c], dirs);
+                foreach (int d in dirs)
+                {
+                    int jp = Jump(ci + dx[d], ck + dz[d], dx[d], dz[d], goal);
+                    if (jp < 0 || closedStamp[jp] == searchId)
+                    {
+                        continue;
+                    }
+                    float g = gScore[c] + Heuristic(jp, ci, ck) / 1.0001f;
+                    if (stamp[jp] != searchId || g < gScore[jp])
+                    {
+                        stamp[jp] = searchId;
+                        gScore[jp] = g;
+                        parent[jp] = c;
+                        Push(jp, g + Heuristic(jp, gi, gk));
+                    }
+                }
+            }
+            var cells = new List<int>();
+            if (stamp[goal] != searchId)
+            {
+                return cells;
+            }
+            var jumps = new List<int>();
+            for (int c = goal; c >= 0; c = parent[c])
+            {
+                jumps.Add(c);
+            }
+            jumps.Reverse();
+            cells.Add(jumps[0]);
+            for (int j = 1; j < jumps.Count; j++)
+            {
+                int i = jumps[j - 1] % nx, k = jumps[j - 1] / nx;
+                int ti = jumps[j] % nx, tk = jumps[j] / nx;
+                int sx = Math.Sign(ti - i), sz = Math.Sign(tk - k);
+                while (i != ti || k != tk)
+                {
+                    i += sx;
+                    k += sz;
+                    cells.Add(k * nx + i);
+                }
+            }
+            return cells;
+        }
+
+        /// <summary>The directions worth trying from cell c reached from parent p (all open ones at the start).</summary>
+        void PrunedDirections(int c, int p, List<int> dirs)
+        {
+            dirs.Clear();
+            int mask = links[c];
+            if (p < 0)
+            {
+                for (int d = 0; d < 8; d++)
+                {
+                    if ((mask & (1 << d)) != 0)
+                    {
+                        dirs.Add(d);
+                    }
+                }
+                return;
+            }
+            int i = c % nx, k = c / nx;
+            int sx = Math.Sign(i - p % nx), sz = Math.Sign(k - p / nx);
+            if (sx != 0 && sz != 0)
+            {
+                bool side = W(i, k + sz), ahead = W(i + sx, k);
+                if (side)
+                {
+                    dirs.Add(Dir(0, sz));
+                }
+                if (ahead)
+                {
+                    dirs.Add(Dir(sx, 0));
+                }
+                if (side && ahead && W(i + sx, k + sz))
+                {
+                    dirs.Add(Dir(sx, sz));
+                }
+            }
+            else if (sx != 0)
+            {
+                bool next = W(i + sx, k), up = W(i, k + 1), down = W(i, k - 1);
+                if (next)
+                {
+                    dirs.Add(Dir(sx, 0));
+                    if (up && W(i + sx, k + 1))
+                    {
+                        dirs.Add(Dir(sx, 1));
+                    }
+                    if (down && W(i + sx, k - 1))
+                    {
+                        dirs.Add(Dir(sx, -1));
+                    }
+                }
+                if (up)
+                {
+                    dirs.Add(Dir(0, 1));
+                }
+                if (down)
+                {
+                    dirs.Add(Dir(0, -1));
+                }
+            }
+            else
+            {
+                bool next = W(i, k + sz), right = W(i + 1, k), left = W(i - 1, k);
+                if (next)
+                {
+                    dirs.Add(Dir(0, sz));
+                    if (right && W(i + 1, k + sz))
+                    {
+                        dirs.Add(Dir(1, sz));
+                    }
+                    if (left && W(i - 1, k + sz))
+                    {
+                        dirs.Add(Dir(-1, sz));
+                    }
+                }
+                if (right)
+                {
+                    dirs.Add(Dir(1, 0));
+                }
+                if (left)
+                {
+                    dirs.Add(Dir(-1, 0));
+                }
+            }
+        }
+
+        /// <summary>
+        /// From cell (i, k), entered moving (sx, sz), the next cell in that direction where the route
+        /// may turn (the goal, or a cell with a forced neighbour), or -1 when the way is blocked first.
+        /// </summary>
+        int Jump(int i, int k, int sx, int sz, int goal)
+        {
+            while (true)
+            {
+                if (!W(i, k))
+                {
+                    return -1;
+                }
+                int c = k * nx + i;
+                if (c == goal)
+                {
+                    return c;
+                }
+                if (sx != 0 && sz != 0)
+                {
+                    if (Jump(i + sx, k, sx, 0, goal) >= 0 || Jump(i, k + sz, 0, sz, goal) >= 0)
+                    {
+                        return c;
+                    }
+                    if (!W(i + sx, k) || !W(i, k + sz))
+                    {
+                        return -1;
+                    }
+                }
+                else if (sx != 0)
+                {
+                    if ((W(i, k - 1) && !W(i - sx, k - 1)) || (W(i, k + 1) && !W(i - sx, k + 1)))
+                    {
+                        return c;
+                    }
+                }
+                else
+                {
+                    if ((W(i - 1, k) && !W(i - 1, k - sz)) || (W(i + 1, k) && !W(i + 1, k - sz)))
+                    {
+                        return c;
+                    }
+                }
+                i += sx;
+                k += sz;
+            }
+        }
+
         float Heuristic(int c, int gi, int gk)
         {
             int ax = Math.Abs(c % nx - gi), az = Math.Abs(c / nx - gk);
@@ -922,7 +1150,8 @@ namespace UnityEngine.AI
             int guard = Math.Abs(ti - i) + Math.Abs(tk - k) + 4;
             // A line that passes within 1% of a cell of a cell corner counts as passing through the corner.
             float tieT = cell * 0.01f / (float)Math.Sqrt(ddx * ddx + ddz * ddz);
-            while ((i != ti || k != tk) && guard-- > 0)
+            // Walks the cell borders the segment crosses before its end (t = 1).
+            while (Math.Min(tMaxX, tMaxZ) < 1f && guard-- > 0)
             {
                 int d;
                 if (Math.Abs(tMaxX - tMaxZ) <= tieT)
@@ -945,13 +1174,25 @@ namespace UnityEngine.AI
                     tMaxZ += tDeltaZ;
                     d = Dir(0, sz);
                 }
-                if (d < 0 || Neighbour(c, d) < 0)
+                int m = steps[c];
+                if (d < 0 || (m & (1 << d)) == 0)
+                {
+                    return false;
+                }
+                // A line through a cell corner may graze one wall corner, not pass between two.
+                if (d >= 4 && (m & (1 << Ortho(d, true))) == 0 && (m & (1 << Ortho(d, false))) == 0)
                 {
                     return false;
                 }
                 c = k * nx + i;
             }
-            return i == ti && k == tk;
+            return true;
+        }
+
+        /// <summary>The x (or z) part of diagonal direction d as a direction.</summary>
+        static int Ortho(int d, bool xPart)
+        {
+            return xPart ? (dx[d] > 0 ? 0 : 1) : (dz[d] > 0 ? 2 : 3);
         }
 
         static int Dir(int sx, int sz)
@@ -976,7 +1217,12 @@ namespace UnityEngine.AI
             {
                 return new[] { start, end };
             }
-            var cells = Search(startCell, endCell);
+            // Jump point search on a flat floor (the same routes, far fewer cells looked at); A* otherwise.
+            var cells = uniform ? SearchJumpPoints(startCell, endCell) : null;
+            if (cells == null || cells.Count == 0)
+            {
+                cells = Search(startCell, endCell);
+            }
             if (cells.Count == 0)
             {
                 return new[] { start };
