@@ -75,14 +75,15 @@ namespace HeadlessPlayer
         /// <summary>A mouse drag through the world points (on the y = 0 plane), 0.2 units a frame.</summary>
         public static void Drag(params Vector3[] worldPoints)
         {
-            DragAt(0.2f, worldPoints);
+            DragAt(0.2f, null, worldPoints);
         }
 
         /// <summary>
         /// Presses the mouse at the first point's screen position, moves through the points (unitsPerFrame
-        /// world units a frame, projected by the main camera of that frame) and releases at the last.
+        /// world units a frame, projected by the main camera of that frame) and releases at the last
+        /// point, or as soon as stopWhen (if given) holds.
         /// </summary>
-        public static void DragAt(float unitsPerFrame, params Vector3[] worldPoints)
+        public static void DragAt(float unitsPerFrame, Func<bool> stopWhen, params Vector3[] worldPoints)
         {
             var path = new List<Vector3> { worldPoints[0] };
             for (int i = 1; i < worldPoints.Length; i++)
@@ -95,12 +96,18 @@ namespace HeadlessPlayer
                     path.Add(Vector3.Lerp(a, b, (float)s / steps));
                 }
             }
+            var last = path[0];
             foreach (var p in path)
             {
+                last = p;
                 Engine.SetMouse(Camera.main.WorldToScreenPoint(p), true);
                 Step();
+                if (stopWhen != null && stopWhen())
+                {
+                    break;
+                }
             }
-            Engine.SetMouse(Camera.main.WorldToScreenPoint(path[path.Count - 1]), false);
+            Engine.SetMouse(Camera.main.WorldToScreenPoint(last), false);
             Step();
         }
 
@@ -119,23 +126,30 @@ namespace HeadlessPlayer
         }
 
         /// <summary>
-        /// Plays the shown level the plain way: taps the cover, waits for the rescue to begin, drags
+        /// Plays the shown level the plain way: taps the cover if it shows, waits for the rescue to begin, drags
         /// one stroke from the leader to the sufferer (slowly when the camera follows the finger) and
         /// runs until the complete page shows. False when it does not within maxFrames.
         /// </summary>
         public static bool PlayToWin(int maxFrames)
         {
-            TapCover();
+            if (G.ui.coverPage.gameObject.activeSelf)
+            {
+                TapCover();
+            }
             if (!RunUntil(() => G.level.state == LevelState.rescue, maxFrames))
             {
                 return false;
             }
             Step();
+            // With the camera following the finger, draw slowly (the camera lags) and lift the finger
+            // once the drawn way reaches the sufferer, as a player does.
             bool follow = G.level.camFollower.pattern == CameraFollower.Pattern.finger;
-            DragAt(follow ? 0.03f : 0.2f, G.level.rescuer0.transform.position, G.level.sufferer.transform.position);
+            DragAt(follow ? 0.06f : 0.2f, follow ? () => G.nav.hasFollowFingerFindGoal : (Func<bool>)null,
+                G.level.rescuer0.transform.position, G.level.sufferer.transform.position);
             return RunUntil(() => G.ui.completePage.activeSelf, maxFrames);
         }
 
+        /// <summary>Runs one frame, then onFrame.</summary>
         public static void Step()
         {
             Engine.Frame();
@@ -156,13 +170,17 @@ namespace HeadlessPlayer
             return data;
         }
 
+        /// <summary>The first folder at or above the program's (then the working) directory with src/Resources/LevelData.</summary>
         static string FindDataPath()
         {
-            for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+            foreach (var start in new[] { AppContext.BaseDirectory, Environment.CurrentDirectory })
             {
-                if (Directory.Exists(Path.Combine(dir.FullName, "src", "Resources", "LevelData")))
+                for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
                 {
-                    return Path.Combine(dir.FullName, "src");
+                    if (Directory.Exists(Path.Combine(dir.FullName, "src", "Resources", "LevelData")))
+                    {
+                        return Path.Combine(dir.FullName, "src");
+                    }
                 }
             }
             throw new DirectoryNotFoundException("No src/Resources/LevelData above " + AppContext.BaseDirectory);

@@ -105,6 +105,7 @@ namespace HeadlessPlayer
             var tutor = Make.Full("TutorUI", canvasRt).gameObject.AddComponent<TutorUI>();
             tutor.anim = tutor.gameObject.AddComponent<Animator>();
             tutor.finger = Make.Img("Finger", tutor.transform, Make.Center, 0f, -300f, 160f, 160f);
+            Make.Inactive(tutor.gameObject);
 
             LevelSelect(canvasRt);
             SkinPage(canvasRt);
