@@ -329,11 +329,9 @@ public class NavModule : MonoBehaviour
             G.level.OnReachSuffer();
         }
 
-        // Shows the praise sign at findGoalIdx, which assumes findGoalIdx is a valid index at this
-        // point.
         if (idx <= 0 || idx == G.goals.heliGaol.index) {
             if (idx == 0) {
-                G.ui.ShowWordSign("太棒了!", G.goals[findGoalIdx].pos);
+                G.ui.ShowWordSign("太棒了!", G.goals[idx].pos);
             }
         }
         
