@@ -49,8 +49,13 @@ namespace HeadlessPlayer
             quit.UserAgreement = Make.Btn("UserAgreement", panel, Make.Center, -200f, -300f, 300f, 80f);
             quit.PrivacyPolicy = Make.Btn("PrivacyPolicy", panel, Make.Center, 200f, -300f, 300f, 80f);
             quit.Quit = Make.Inactive(panel.gameObject);
-            quit.G_GengDuoJingCai = Make.Btn("G_GengDuoJingCai", root, Make.BottomLeft, 100f, 500f, 160f, 80f).gameObject;
-            quit.G_GengDuoJingCai1 = Make.Btn("G_GengDuoJingCai1", panel, Make.Center, 0f, -450f, 300f, 80f).gameObject;
+            var moreGames = Make.Btn("G_GengDuoJingCai", root, Make.BottomLeft, 100f, 500f, 160f, 80f);
+            var moreGames1 = Make.Btn("G_GengDuoJingCai1", panel, Make.Center, 0f, -450f, 300f, 80f);
+            // The script never wires GengDuoJingCai itself: the scene's buttons call it (inspector listeners).
+            moreGames.onClick.AddListener(quit.GengDuoJingCai);
+            moreGames1.onClick.AddListener(quit.GengDuoJingCai);
+            quit.G_GengDuoJingCai = moreGames.gameObject;
+            quit.G_GengDuoJingCai1 = moreGames1.gameObject;
         }
 
         // ---------------------------------------------------------------- scene 1: UIScene

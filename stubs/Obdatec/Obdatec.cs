@@ -87,13 +87,20 @@ namespace Obdatec
             SdkLog.Add("ADManager.CloseAd", name);
         }
 
+        /// <summary>The callback comes when the ad closes: on the next frame, as an SDK answers after the ad.</summary>
         public void OpenAd(string name, Action<bool> callback = null)
         {
             SdkLog.Add("ADManager.OpenAd", name);
             if (callback != null)
             {
-                callback(Sdk.AdSucceeds(name));
+                StartCoroutine(Answer(callback, Sdk.AdSucceeds(name)));
             }
+        }
+
+        System.Collections.IEnumerator Answer(Action<bool> callback, bool shown)
+        {
+            yield return null;
+            callback(shown);
         }
 
         public void OpenAd(string name, int width, int height, int x, int y, int screenWidth, int screenHeight)
