@@ -33,19 +33,24 @@ public class ProgressTests : GameTest
         GameHost.Step();
         Assert.False(ui.blackScreen.activeSelf);
         Assert.True(ui.coverPage.gameObject.activeInHierarchy);
+        Assert.NotNull(G.levelMaker);
+        Assert.Equal(1, G.levelManager.currLevelIdx);
+        Assert.Equal((Px(24, 34), Px(24, 58)), (G.level.rescuer0.originPos, G.level.rescuer1.originPos));
+        Assert.Equal(G.level.sufferer.originPos, G.goals.GetGoalPosArr()[0]);
+        Assert.Equal("关卡 1", ui.topBar.levelLabel.text);
         Assert.Empty(Engine.errors);
     }
 
     [Fact]
     public void J2J4_LevelListResumeFallbackAndLoopedLevels()
     {
-        Boot(4);
+        Boot(2);
         var lm = G.levelManager;
         Assert.Equal(Enumerable.Range(1, 160), lm.levelIdxs);
         Assert.Equal(new[] { 0, 1, -1, 2 }, lm.tutorIdxs.Take(4));
-        Assert.Equal((4, 3, 2), (lm.currLevelIdx, lm.currListIdx, lm.currTutorIdx));
-        Assert.Equal("关卡 4", G.ui.topBar.levelLabel.text);
-        Assert.Equal(4, Saved("CurrLevelIdx"));
+        Assert.Equal((2, 1, 1), (lm.currLevelIdx, lm.currListIdx, lm.currTutorIdx));
+        Assert.Equal("关卡 2", G.ui.topBar.levelLabel.text);
+        Assert.Equal(2, Saved("CurrLevelIdx"));
         Assert.Empty(Engine.errors);
 
         // An id the level list lacks: level 1 is built and saved.

@@ -19,8 +19,6 @@ namespace DG.Tweening
 {
     public enum Ease
     {
-        Unset = 0,
-        Linear = 1,
         InOutSine = 4,
         OutQuad = 6,
         OutCubic = 9,
@@ -74,18 +72,6 @@ namespace DG.Tweening
 
         static readonly List<Tween> liveTweens = new List<Tween>();
 
-        /// <summary>Tweens that are running now, in creation order.</summary>
-        internal static IReadOnlyList<Tween> live
-        {
-            get { return liveTweens; }
-        }
-
-        /// <summary>Every tween made since the last reset, in creation order (Tween.ToString describes each).</summary>
-        internal static readonly List<Tween> history = new List<Tween>();
-        internal static int createdCount;
-        internal static int completedCount;
-        internal static int killedCount;
-
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
         {
             float start = getter();
@@ -100,8 +86,6 @@ namespace DG.Tweening
             tween.duration = Mathf.Max(0f, duration);
             tween.apply = apply;
             liveTweens.Add(tween);
-            history.Add(tween);
-            createdCount++;
             return tween;
         }
 
@@ -113,7 +97,6 @@ namespace DG.Tweening
             }
             tween.isKilled = true;
             liveTweens.Remove(tween);
-            killedCount++;
         }
 
         /// <summary>Advances every running tween by dt (scaled seconds); called once a frame.</summary>
@@ -151,7 +134,6 @@ namespace DG.Tweening
                 {
                     tween.isComplete = true;
                     liveTweens.Remove(tween);
-                    completedCount++;
                 }
             }
         }
@@ -166,8 +148,6 @@ namespace DG.Tweening
             float x = t / d;
             switch (ease)
             {
-                case Ease.Linear:
-                    return x;
                 case Ease.InOutSine:
                     return -0.5f * ((float)Math.Cos(Math.PI * x) - 1f);
                 case Ease.OutCubic:
@@ -203,10 +183,6 @@ namespace DG.Tweening
                 tween.isKilled = true;
             }
             liveTweens.Clear();
-            history.Clear();
-            createdCount = 0;
-            completedCount = 0;
-            killedCount = 0;
         }
     }
 
@@ -296,7 +272,7 @@ namespace DG.Tweening
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween
         {
-            t.ease = ease == Ease.Unset ? DOTween.defaultEase : ease;
+            t.ease = ease;
             return t;
         }
     }

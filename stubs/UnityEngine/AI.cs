@@ -20,10 +20,6 @@ namespace UnityEngine.AI
         Vector3[] _corners = new Vector3[0];
         NavMeshPathStatus _status = NavMeshPathStatus.PathInvalid;
 
-        public NavMeshPath()
-        {
-        }
-
         /// <summary>A copy of the corner points, from the start to the end of the path.</summary>
         public Vector3[] corners
         {
@@ -52,8 +48,6 @@ namespace UnityEngine.AI
     public struct NavMeshHit
     {
         public Vector3 position { get; internal set; }
-        internal float distance { get; set; }
-        internal bool hit { get; set; }
     }
 
     public class NavMeshAgent : Behaviour
@@ -111,10 +105,13 @@ namespace UnityEngine.AI
     /// </summary>
     public struct NavMeshBuildSource
     {
-        public NavMeshBuildSourceShape shape { get; set; }
-        public Object sourceObject { get; set; }
-        public Component component { get; set; }
-        public int area { get; set; }
+        public NavMeshBuildSourceShape shape { internal get; set; }
+        public Object sourceObject { internal get; set; }
+        public Component component { internal get; set; }
+        public int area
+        {
+            set { }
+        }
     }
 
     /// <summary>
@@ -124,10 +121,9 @@ namespace UnityEngine.AI
     /// </summary>
     public struct NavMeshBuildSettings
     {
-        public int agentTypeID { get; set; }
-        public float agentSlope { get; set; }
-        public float agentClimb { get; set; }
-        public float voxelSize { get; set; }
+        internal float agentSlope { get; set; }
+        internal float agentClimb { get; set; }
+        internal float voxelSize { get; set; }
     }
 
     public sealed class NavMeshData : Object
@@ -141,9 +137,9 @@ namespace UnityEngine.AI
             rotation = Quaternion.identity;
         }
 
-        /// <summary>Where the data's local bounds sit in the world (used by the build; moving it later does not move a built mesh).</summary>
-        public Vector3 position { get; set; }
-        public Quaternion rotation { get; set; }
+        /// <summary>Where the data's local bounds sit in the world (used by the build).</summary>
+        internal Vector3 position { get; set; }
+        internal Quaternion rotation { get; set; }
     }
 
     /// <summary>A loaded NavMeshData (from NavMesh.AddNavMeshData); Remove unloads it.</summary>
@@ -160,15 +156,6 @@ namespace UnityEngine.AI
 
     public static class NavMeshBuilder
     {
-        public static NavMeshData BuildNavMeshData(NavMeshBuildSettings buildSettings, List<NavMeshBuildSource> sources, Bounds localBounds, Vector3 position, Quaternion rotation)
-        {
-            var data = new NavMeshData();
-            data.position = position;
-            data.rotation = rotation;
-            UpdateNavMeshData(data, buildSettings, sources, localBounds);
-            return data;
-        }
-
         /// <summary>
         /// Rebuilds data at once from the sources inside localBounds (in the data's space). When the
         /// sources, their poses and the settings are the same as at the last build, the grid is kept.
@@ -216,7 +203,6 @@ namespace UnityEngine.AI
         {
             return new NavMeshBuildSettings
             {
-                agentTypeID = agentTypeID,
                 agentSlope = NavGrid.defaultSlope,
                 agentClimb = NavGrid.defaultClimb,
                 voxelSize = NavGrid.defaultCell
@@ -230,11 +216,11 @@ namespace UnityEngine.AI
             if (grid != null && (areaMask & 1) != 0
                 && grid.Snap(sourcePosition, maxDistance, maxDistance, true, out _, out Vector3 p))
             {
-                hit = new NavMeshHit { position = p, distance = (p - sourcePosition).magnitude, hit = true };
+                hit = new NavMeshHit { position = p };
                 return true;
             }
             float inf = float.PositiveInfinity;
-            hit = new NavMeshHit { position = new Vector3(inf, inf, inf), distance = inf, hit = false };
+            hit = new NavMeshHit { position = new Vector3(inf, inf, inf) };
             return false;
         }
 
@@ -479,11 +465,7 @@ namespace UnityEngine.AI
                 g.cell = cell = cell * (float)Math.Sqrt((double)cells / maxCells);
                 Debug.LogWarning("NavMesh build: area too large for cell size, cell size raised to " + cell);
             }
-            g.x0 = (float)Math.Floor(minX / cell) * cell;
-            g.z0 = (float)Math.Floor(minZ / cell) * cell;
-            g.nx = Math.Max(1, (int)Math.Ceiling((maxX - g.x0) / cell));
-            g.nz = Math.Max(1, (int)Math.Ceiling((maxZ - g.z0) / cell));
-            g.height = new float[g.nx * g.nz];
+            g.Cover(minX, minZ, maxX, maxZ);
             for (int i = 0; i < g.height.Length; i++)
             {
                 g.height[i] = float.NaN;
@@ -495,6 +477,16 @@ namespace UnityEngine.AI
             }
             g.Label();
             return g;
+        }
+
+        /// <summary>Sizes the grid to cover minX..maxX by minZ..maxZ (origin on a multiple of the cell size).</summary>
+        void Cover(float minX, float minZ, float maxX, float maxZ)
+        {
+            x0 = (float)Math.Floor(minX / cell) * cell;
+            z0 = (float)Math.Floor(minZ / cell) * cell;
+            nx = Math.Max(1, (int)Math.Ceiling((maxX - x0) / cell));
+            nz = Math.Max(1, (int)Math.Ceiling((maxZ - z0) / cell));
+            height = new float[nx * nz];
         }
 
         void Rasterize(Vector3 a, Vector3 b, Vector3 c, Bounds localBounds, Vector3 dataPos, Quaternion invRot)
@@ -553,11 +545,7 @@ namespace UnityEngine.AI
                 maxX = Math.Max(maxX, s.x0 + s.nx * s.cell);
                 maxZ = Math.Max(maxZ, s.z0 + s.nz * s.cell);
             }
-            g.x0 = (float)Math.Floor(minX / g.cell) * g.cell;
-            g.z0 = (float)Math.Floor(minZ / g.cell) * g.cell;
-            g.nx = Math.Max(1, (int)Math.Ceiling((maxX - g.x0) / g.cell));
-            g.nz = Math.Max(1, (int)Math.Ceiling((maxZ - g.z0) / g.cell));
-            g.height = new float[g.nx * g.nz];
+            g.Cover(minX, minZ, maxX, maxZ);
             for (int k = 0; k < g.nz; k++)
             {
                 for (int i = 0; i < g.nx; i++)
@@ -784,24 +772,8 @@ namespace UnityEngine.AI
         /// <summary>A* over the cells (8 neighbours, octile costs); the cells from start to goal.</summary>
         List<int> Search(int start, int goal)
         {
-            int n = height.Length;
-            if (gScore == null || gScore.Length != n)
-            {
-                gScore = new float[n];
-                parent = new int[n];
-                stamp = new int[n];
-                closedStamp = new int[n];
-                heapCell = new int[64];
-                heapKey = new float[64];
-                searchId = 0;
-            }
-            searchId++;
-            heapCount = 0;
             int gi = goal % nx, gk = goal / nx;
-            gScore[start] = 0f;
-            parent[start] = -1;
-            stamp[start] = searchId;
-            Push(start, Heuristic(start, gi, gk));
+            BeginSearch(start, gi, gk);
             while (heapCount > 0)
             {
                 int c = Pop();
@@ -837,6 +809,34 @@ namespace UnityEngine.AI
                     }
                 }
             }
+            return Trace(goal);
+        }
+
+        /// <summary>Starts a search toward goal cell (gi, gk): fresh scratch, the start cell on the open heap.</summary>
+        void BeginSearch(int start, int gi, int gk)
+        {
+            int n = height.Length;
+            if (gScore == null || gScore.Length != n)
+            {
+                gScore = new float[n];
+                parent = new int[n];
+                stamp = new int[n];
+                closedStamp = new int[n];
+                heapCell = new int[64];
+                heapKey = new float[64];
+                searchId = 0;
+            }
+            searchId++;
+            heapCount = 0;
+            gScore[start] = 0f;
+            parent[start] = -1;
+            stamp[start] = searchId;
+            Push(start, Heuristic(start, gi, gk));
+        }
+
+        /// <summary>The last search's cells from its start to goal (by parent links); empty when goal was not reached.</summary>
+        List<int> Trace(int goal)
+        {
             var cells = new List<int>();
             if (stamp[goal] != searchId)
             {
@@ -914,24 +914,8 @@ namespace UnityEngine.AI
         /// </summary>
         List<int> SearchJumpPoints(int start, int goal)
         {
-            int n = height.Length;
-            if (gScore == null || gScore.Length != n)
-            {
-                gScore = new float[n];
-                parent = new int[n];
-                stamp = new int[n];
-                closedStamp = new int[n];
-                heapCell = new int[64];
-                heapKey = new float[64];
-                searchId = 0;
-            }
-            searchId++;
-            heapCount = 0;
             int gi = goal % nx, gk = goal / nx;
-            gScore[start] = 0f;
-            parent[start] = -1;
-            stamp[start] = searchId;
-            Push(start, Heuristic(start, gi, gk));
+            BeginSearch(start, gi, gk);
             var dirs = new List<int>(8);
             while (heapCount > 0)
             {
@@ -965,16 +949,11 @@ namespace UnityEngine.AI
                 }
             }
             var cells = new List<int>();
-            if (stamp[goal] != searchId)
+            var jumps = Trace(goal);
+            if (jumps.Count == 0)
             {
                 return cells;
             }
-            var jumps = new List<int>();
-            for (int c = goal; c >= 0; c = parent[c])
-            {
-                jumps.Add(c);
-            }
-            jumps.Reverse();
             cells.Add(jumps[0]);
             for (int j = 1; j < jumps.Count; j++)
             {

@@ -15,38 +15,28 @@ namespace UnityEngine
 
     public class AndroidJavaObject
     {
-        /// <summary>One thing asked of a stand-in object: kind is call, callstatic, get or getstatic.</summary>
+        /// <summary>One thing asked of a stand-in object: a method or field and the arguments.</summary>
         internal sealed class Request
         {
-            internal AndroidJavaObject target;
-            internal string kind;
             internal string member;
             internal object[] args;
-            internal object result;
         }
 
         /// <summary>Every line asked of the device since the last ResetLog ("new X", "call m", ...).</summary>
         internal static readonly List<string> log = new List<string>();
         /// <summary>Every request of every object, in order.</summary>
         internal static readonly List<Request> requests = new List<Request>();
-        /// <summary>Every stand-in object made (by the game or as an answer), in order.</summary>
-        internal static readonly List<AndroidJavaObject> objects = new List<AndroidJavaObject>();
 
-        internal readonly string className;
         internal readonly object[] constructorArgs;
-        /// <summary>This object's requests (method or field, arguments, answer).</summary>
-        internal readonly List<Request> calls = new List<Request>();
 
         public AndroidJavaObject(string className, params object[] args)
-            : this(className, args, "new " + className)
+            : this(args, "new " + className)
         {
         }
 
-        private protected AndroidJavaObject(string className, object[] args, string logLine)
+        private protected AndroidJavaObject(object[] args, string logLine)
         {
-            this.className = className;
             constructorArgs = args ?? new object[0];
-            objects.Add(this);
             if (logLine != null)
             {
                 log.Add(logLine);
@@ -87,15 +77,12 @@ namespace UnityEngine
 
         internal object Record(string kind, string member, object[] args, Type answerType)
         {
-            var r = new Request { target = this, kind = kind, member = member, args = args ?? new object[0] };
             log.Add(kind + " " + member);
-            calls.Add(r);
-            requests.Add(r);
-            r.result = answerType == null ? null : Answer(answerType, member);
-            return r.result;
+            requests.Add(new Request { member = member, args = args ?? new object[0] });
+            return answerType == null ? null : Answer(answerType);
         }
 
-        static object Answer(Type t, string member)
+        static object Answer(Type t)
         {
             if (t == typeof(string))
             {
@@ -107,11 +94,11 @@ namespace UnityEngine
             }
             if (t == typeof(AndroidJavaClass))
             {
-                return new AndroidJavaClass("<returned by " + member + ">", null);
+                return new AndroidJavaClass();
             }
             if (typeof(AndroidJavaObject).IsAssignableFrom(t))
             {
-                return new AndroidJavaObject("<returned by " + member + ">", null, null);
+                return new AndroidJavaObject(new object[0], null);
             }
             return t.IsValueType ? Activator.CreateInstance(t) : null;
         }
@@ -126,19 +113,19 @@ namespace UnityEngine
         {
             log.Clear();
             requests.Clear();
-            objects.Clear();
         }
     }
 
     public class AndroidJavaClass : AndroidJavaObject
     {
         public AndroidJavaClass(string className)
-            : base(className, null, "class " + className)
+            : base(new object[0], "class " + className)
         {
         }
 
-        internal AndroidJavaClass(string className, string logLine)
-            : base(className, null, logLine)
+        /// <summary>An answer object (not logged).</summary>
+        internal AndroidJavaClass()
+            : base(new object[0], null)
         {
         }
 
@@ -155,11 +142,8 @@ namespace UnityEngine
 
     public class AndroidJavaProxy
     {
-        internal readonly string javaInterface;
-
         public AndroidJavaProxy(string javaInterface)
         {
-            this.javaInterface = javaInterface;
             AndroidJavaObject.log.Add("proxy " + javaInterface);
         }
 

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour: component lookups, enabled
 // state, coroutines and Invoke. The life-cycle messages are sent by UnityEngine.StandIn.Engine.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.StandIn;

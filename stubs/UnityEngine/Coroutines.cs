@@ -49,6 +49,10 @@ namespace UnityEngine
         internal int yieldFrame;
         internal bool done;
 
+        internal Coroutine()
+        {
+        }
+
         internal override bool KeepWaiting
         {
             get { return !done; }

@@ -22,21 +22,6 @@ namespace UnityEngine.Events
             }
         }
 
-        internal void RemoveListener(UnityAction call)
-        {
-            listeners.Remove(call);
-        }
-
-        internal void RemoveAllListeners()
-        {
-            listeners.Clear();
-        }
-
-        internal int listenerCount
-        {
-            get { return listeners.Count; }
-        }
-
         /// <summary>Calls every listener in the order added; a listener that throws is logged and the rest still run.</summary>
         internal void Invoke()
         {
@@ -64,21 +49,6 @@ namespace UnityEngine.Events
             {
                 listeners.Add(call);
             }
-        }
-
-        internal void RemoveListener(UnityAction<T0> call)
-        {
-            listeners.Remove(call);
-        }
-
-        internal void RemoveAllListeners()
-        {
-            listeners.Clear();
-        }
-
-        internal int listenerCount
-        {
-            get { return listeners.Count; }
         }
 
         /// <summary>Calls every listener with the argument; a listener that throws is logged and the rest still run.</summary>

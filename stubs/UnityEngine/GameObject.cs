@@ -32,23 +32,23 @@ namespace UnityEngine
             get { return this; }
         }
 
-        public string tag
+        internal string tag
         {
             get { return _tag; }
             set { _tag = value; }
         }
 
-        public int layer { get; set; }
+        public int layer { internal get; set; }
 
         /// <summary>The scene of this object's root.</summary>
-        public Scene scene
+        internal Scene scene
         {
             get
             {
                 var root = transform.root;
                 return root == transform ? _scene : root.gameObject._scene;
             }
-            internal set { _scene = value; }
+            set { _scene = value; }
         }
 
         public bool activeSelf
@@ -56,7 +56,7 @@ namespace UnityEngine
             get { return _activeSelf; }
         }
 
-        public bool activeInHierarchy
+        internal bool activeInHierarchy
         {
             get
             {
@@ -98,18 +98,6 @@ namespace UnityEngine
                 }
             }
             return default(T);
-        }
-
-        internal Component GetComponent(Type type)
-        {
-            foreach (var c in components)
-            {
-                if (type.IsInstanceOfType(c) && !c.destroyed)
-                {
-                    return c;
-                }
-            }
-            return null;
         }
 
         public T GetComponentInParent<T>()

@@ -33,7 +33,7 @@ namespace UnityEngine
         public static Vector3 forward => new Vector3(0f, 0f, 1f);
 
         public float sqrMagnitude => x * x + y * y + z * z;
-        public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
+        internal float magnitude => MathF.Sqrt(x * x + y * y + z * z);
 
         public Vector3 normalized
         {
@@ -123,8 +123,6 @@ namespace UnityEngine
 
     public struct Vector2
     {
-        const float EqualitySqrEpsilon = 9.99999944E-11f;
-
         public float x;
         public float y;
 
@@ -161,14 +159,7 @@ namespace UnityEngine
             return new Vector2(current.x + dx * k, current.y + dy * k);
         }
 
-        internal static float Dot(Vector2 a, Vector2 b)
-        {
-            return a.x * b.x + a.y * b.y;
-        }
-
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-        public static bool operator ==(Vector2 a, Vector2 b) => SqrMagnitude(a - b) < EqualitySqrEpsilon;
-        public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
 
@@ -185,12 +176,12 @@ namespace UnityEngine
 
     public struct Quaternion
     {
-        public float x;
-        public float y;
-        public float z;
-        public float w;
+        internal float x;
+        internal float y;
+        internal float z;
+        internal float w;
 
-        public Quaternion(float x, float y, float z, float w)
+        internal Quaternion(float x, float y, float z, float w)
         {
             this.x = x;
             this.y = y;
@@ -291,23 +282,6 @@ namespace UnityEngine
             return new Quaternion(-q.x / sqr, -q.y / sqr, -q.z / sqr, q.w / sqr);
         }
 
-        internal static Quaternion AngleAxis(float angle, Vector3 axis)
-        {
-            float mag = axis.magnitude;
-            if (mag < 1E-06f)
-            {
-                return identity;
-            }
-            double half = angle * (Math.PI / 360.0);
-            float s = (float)Math.Sin(half) / mag;
-            return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(half));
-        }
-
-        internal static Quaternion LookRotation(Vector3 forward)
-        {
-            return LookRotation(forward, Vector3.up);
-        }
-
         // Left-handed, Y up, Z forward. Zero forward gives identity; forward parallel to up falls back
         // to the shortest rotation from +Z to forward, as Unity does.
         internal static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
@@ -395,9 +369,9 @@ namespace UnityEngine
 
     public struct Color
     {
-        public float r;
-        public float g;
-        public float b;
+        internal float r;
+        internal float g;
+        internal float b;
         public float a;
 
         public Color(float r, float g, float b, float a)
@@ -420,37 +394,12 @@ namespace UnityEngine
         public static Color blue => new Color(0f, 0f, 1f, 1f);
         public static Color yellow => new Color(1f, 0.921568632f, 0.0156862754f, 1f);
         public static Color cyan => new Color(0f, 1f, 1f, 1f);
-        internal static Color clear => new Color(0f, 0f, 0f, 0f);
 
         public static Color Lerp(Color a, Color b, float t)
         {
             t = Mathf.Clamp01(t);
             return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
         }
-
-        internal static Color32 ToColor32(Color c)
-        {
-            return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
-        }
-
-        internal static Color FromColor32(Color32 c)
-        {
-            return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
-        }
-
-        static byte ToByte(float f)
-        {
-            return (byte)Mathf.Round(Mathf.Clamp01(f) * 255f);
-        }
-
-        // Unity compares colours as Vector4s: approximately, by components.
-        public static bool operator ==(Color lhs, Color rhs)
-        {
-            float dr = lhs.r - rhs.r, dg = lhs.g - rhs.g, db = lhs.b - rhs.b, da = lhs.a - rhs.a;
-            return dr * dr + dg * dg + db * db + da * da < 9.99999944E-11f;
-        }
-
-        public static bool operator !=(Color lhs, Color rhs) => !(lhs == rhs);
 
         public override bool Equals(object other)
         {
@@ -481,7 +430,7 @@ namespace UnityEngine
 
     public struct Rect
     {
-        public Rect(float x, float y, float width, float height)
+        internal Rect(float x, float y, float width, float height)
         {
             this.x = x;
             this.y = y;
@@ -489,10 +438,10 @@ namespace UnityEngine
             this.height = height;
         }
 
-        public float x { get; set; }
-        public float y { get; set; }
-        public float width { get; set; }
-        public float height { get; set; }
+        internal float x { get; set; }
+        internal float y { get; set; }
+        public float width { get; internal set; }
+        public float height { get; internal set; }
 
         internal float xMin => x;
         internal float yMin => y;
@@ -514,8 +463,8 @@ namespace UnityEngine
             this.direction = direction.normalized;
         }
 
-        public Vector3 origin { get; }
-        public Vector3 direction { get; }
+        internal Vector3 origin { get; }
+        internal Vector3 direction { get; }
 
         public Vector3 GetPoint(float distance)
         {
@@ -561,13 +510,13 @@ namespace UnityEngine
             m_Extents = size * 0.5f;
         }
 
-        public Vector3 center => m_Center;
-        public Vector3 extents => m_Extents;
-        public Vector3 size => m_Extents * 2f;
-        public Vector3 min => m_Center - m_Extents;
-        public Vector3 max => m_Center + m_Extents;
+        internal Vector3 center => m_Center;
+        internal Vector3 extents => m_Extents;
+        internal Vector3 size => m_Extents * 2f;
+        internal Vector3 min => m_Center - m_Extents;
+        internal Vector3 max => m_Center + m_Extents;
 
-        public void Encapsulate(Vector3 point)
+        internal void Encapsulate(Vector3 point)
         {
             Vector3 lo = min;
             Vector3 hi = max;
@@ -577,17 +526,11 @@ namespace UnityEngine
             m_Center = lo + m_Extents;
         }
 
-        public bool Contains(Vector3 point)
+        internal bool Contains(Vector3 point)
         {
             Vector3 lo = min;
             Vector3 hi = max;
             return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-        }
-
-        public bool Intersects(Bounds other)
-        {
-            Vector3 lo = min, hi = max, olo = other.min, ohi = other.max;
-            return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
         }
     }
 
@@ -595,7 +538,7 @@ namespace UnityEngine
     {
         public const float PI = 3.14159274f;
         public const float Deg2Rad = PI * 2f / 360f;
-        public const float Rad2Deg = 1f / Deg2Rad;
+        internal const float Rad2Deg = 1f / Deg2Rad;
 
         // Unity uses the smallest denormal on non-ARM platforms.
         public static readonly float Epsilon = float.Epsilon;
@@ -612,9 +555,8 @@ namespace UnityEngine
         public static int FloorToInt(float f) => (int)MathF.Floor(f);
 
         public static int Min(int a, int b) => a < b ? a : b;
-        public static float Min(float a, float b) => a < b ? a : b;
         public static int Max(int a, int b) => a > b ? a : b;
-        public static float Max(float a, float b) => a > b ? a : b;
+        internal static float Max(float a, float b) => a > b ? a : b;
 
         public static float Max(params float[] values)
         {
@@ -660,7 +602,7 @@ namespace UnityEngine
 
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 
-        public static float Repeat(float t, float length)
+        internal static float Repeat(float t, float length)
         {
             return Clamp(t - MathF.Floor(t / length) * length, 0f, length);
         }

@@ -75,7 +75,7 @@ namespace UnityEngine.Networking
                     Fail(CannotConnect);
                 }
             }
-            return new UnityWebRequestAsyncOperation(this) { isDone = true };
+            return new UnityWebRequestAsyncOperation { isDone = true };
         }
 
         void Fail(string message)
@@ -174,11 +174,8 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        internal readonly UnityWebRequest webRequest;
-
-        internal UnityWebRequestAsyncOperation(UnityWebRequest request)
+        internal UnityWebRequestAsyncOperation()
         {
-            webRequest = request;
         }
     }
 }

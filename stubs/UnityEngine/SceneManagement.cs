@@ -145,7 +145,7 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        internal static void LoadNow(int buildIndex, string name, LoadSceneMode mode)
+        internal static void LoadNow(int buildIndex, LoadSceneMode mode)
         {
             Load(Find(e => e.buildIndex == buildIndex, "#" + buildIndex), mode);
         }

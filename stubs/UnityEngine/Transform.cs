@@ -75,7 +75,7 @@ namespace UnityEngine
 
         public Transform parent
         {
-            get { return _parent; }
+            internal get { return _parent; }
             set { SetParent(value, true); }
         }
 
