@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.AI, plain and headless: the runtime NavMesh building API (NavMeshBuilder,
 // NavMeshData, NavMeshBuildSource, NavMeshBuildSettings, NavMesh.AddNavMeshData) rasterises the
 // up-facing triangles of the source meshes into a walkable height grid in world space; NavMeshAgent
-// .CalculatePath searches that grid (jump point search, A* on uneven floors), pulls the route straight
+// .CalculatePath searches that grid (A*), pulls the route straight
 // to its turning points, and NavMesh.SamplePosition finds the nearest walkable point.
 using System;
 using System.Collections.Generic;
@@ -294,7 +294,6 @@ namespace UnityEngine.AI
         byte[] links;              // bit d: a route may step to the neighbour in direction d
         byte[] steps;              // bit d: the neighbour in direction d is walkable within the climb
         int[] offset;              // index offset of the neighbour in each direction
-        bool uniform;              // every two neighbouring walkable cells step to each other (a flat floor)
 
         // A* scratch, reused between searches.
         float[] gScore;
@@ -578,7 +577,6 @@ namespace UnityEngine.AI
             }
             links = new byte[n];
             steps = new byte[n];
-            uniform = true;
             for (int k = 0; k < nz; k++)
             {
                 for (int i = 0; i < nx; i++)
@@ -604,14 +602,6 @@ namespace UnityEngine.AI
                         }
                     }
                     steps[c] = (byte)mask;
-                    for (int d = 0; d < 8 && uniform; d++)
-                    {
-                        int ni = i + dx[d], nk = k + dz[d];
-                        if ((mask & (1 << d)) == 0 && W(ni, nk))
-                        {
-                            uniform = false;
-                        }
-                    }
                     // A diagonal step needs both cells beside it: no cutting through a pinch where two
                     // areas only touch at a cell corner.
                     for (int d = 4; d < 8; d++)
@@ -903,204 +893,6 @@ namespace UnityEngine.AI
             return top;
         }
 
-        bool W(int i, int k)
-        {
-            return i >= 0 && k >= 0 && i < nx && k < nz && !float.IsNaN(height[k * nx + i]);
-        }
-
-        /// <summary>
-        /// Jump point search (grid without corner cutting): A* over the cells where the route may have to
-        /// turn; the jump points are then joined cell by cell into the same kind of route as Search's.
-        /// </summary>
-        List<int> SearchJumpPoints(int start, int goal)
-        {
-            int gi = goal % nx, gk = goal / nx;
-            BeginSearch(start, gi, gk);
-            var dirs = new List<int>(8);
-            while (heapCount > 0)
-            {
-                int c = Pop();
-                if (c == goal)
-                {
-                    break;
-                }
-                if (closedStamp[c] == searchId)
-                {
-                    continue;
-                }
-                closedStamp[c] = searchId;
-                int ci = c % nx, ck = c / nx;
-                PrunedDirections(c, parent[c], dirs);
-                foreach (int d in dirs)
-                {
-                    int jp = Jump(ci + dx[d], ck + dz[d], dx[d], dz[d], goal);
-                    if (jp < 0 || closedStamp[jp] == searchId)
-                    {
-                        continue;
-                    }
-                    float g = gScore[c] + Heuristic(jp, ci, ck) / 1.0001f;
-                    if (stamp[jp] != searchId || g < gScore[jp])
-                    {
-                        stamp[jp] = searchId;
-                        gScore[jp] = g;
-                        parent[jp] = c;
-                        Push(jp, g + Heuristic(jp, gi, gk));
-                    }
-                }
-            }
-            var cells = new List<int>();
-            var jumps = Trace(goal);
-            if (jumps.Count == 0)
-            {
-                return cells;
-            }
-            cells.Add(jumps[0]);
-            for (int j = 1; j < jumps.Count; j++)
-            {
-                int i = jumps[j - 1] % nx, k = jumps[j - 1] / nx;
-                int ti = jumps[j] % nx, tk = jumps[j] / nx;
-                int sx = Math.Sign(ti - i), sz = Math.Sign(tk - k);
-                while (i != ti || k != tk)
-                {
-                    i += sx;
-                    k += sz;
-                    cells.Add(k * nx + i);
-                }
-            }
-            return cells;
-        }
-
-        /// <summary>The directions worth trying from cell c reached from parent p (all open ones at the start).</summary>
-        void PrunedDirections(int c, int p, List<int> dirs)
-        {
-            dirs.Clear();
-            int mask = links[c];
-            if (p < 0)
-            {
-                for (int d = 0; d < 8; d++)
-                {
-                    if ((mask & (1 << d)) != 0)
-                    {
-                        dirs.Add(d);
-                    }
-                }
-                return;
-            }
-            int i = c % nx, k = c / nx;
-            int sx = Math.Sign(i - p % nx), sz = Math.Sign(k - p / nx);
-            if (sx != 0 && sz != 0)
-            {
-                bool side = W(i, k + sz), ahead = W(i + sx, k);
-                if (side)
-                {
-                    dirs.Add(Dir(0, sz));
-                }
-                if (ahead)
-                {
-                    dirs.Add(Dir(sx, 0));
-                }
-                if (side && ahead && W(i + sx, k + sz))
-                {
-                    dirs.Add(Dir(sx, sz));
-                }
-            }
-            else if (sx != 0)
-            {
-                bool next = W(i + sx, k), up = W(i, k + 1), down = W(i, k - 1);
-                if (next)
-                {
-                    dirs.Add(Dir(sx, 0));
-                    if (up && W(i + sx, k + 1))
-                    {
-                        dirs.Add(Dir(sx, 1));
-                    }
-                    if (down && W(i + sx, k - 1))
-                    {
-                        dirs.Add(Dir(sx, -1));
-                    }
-                }
-                if (up)
-                {
-                    dirs.Add(Dir(0, 1));
-                }
-                if (down)
-                {
-                    dirs.Add(Dir(0, -1));
-                }
-            }
-            else
-            {
-                bool next = W(i, k + sz), right = W(i + 1, k), left = W(i - 1, k);
-                if (next)
-                {
-                    dirs.Add(Dir(0, sz));
-                    if (right && W(i + 1, k + sz))
-                    {
-                        dirs.Add(Dir(1, sz));
-                    }
-                    if (left && W(i - 1, k + sz))
-                    {
-                        dirs.Add(Dir(-1, sz));
-                    }
-                }
-                if (right)
-                {
-                    dirs.Add(Dir(1, 0));
-                }
-                if (left)
-                {
-                    dirs.Add(Dir(-1, 0));
-                }
-            }
-        }
-
-        /// <summary>
-        /// From cell (i, k), entered moving (sx, sz), the next cell in that direction where the route
-        /// may turn (the goal, or a cell with a forced neighbour), or -1 when the way is blocked first.
-        /// </summary>
-        int Jump(int i, int k, int sx, int sz, int goal)
-        {
-            while (true)
-            {
-                if (!W(i, k))
-                {
-                    return -1;
-                }
-                int c = k * nx + i;
-                if (c == goal)
-                {
-                    return c;
-                }
-                if (sx != 0 && sz != 0)
-                {
-                    if (Jump(i + sx, k, sx, 0, goal) >= 0 || Jump(i, k + sz, 0, sz, goal) >= 0)
-                    {
-                        return c;
-                    }
-                    if (!W(i + sx, k) || !W(i, k + sz))
-                    {
-                        return -1;
-                    }
-                }
-                else if (sx != 0)
-                {
-                    if ((W(i, k - 1) && !W(i - sx, k - 1)) || (W(i, k + 1) && !W(i - sx, k + 1)))
-                    {
-                        return c;
-                    }
-                }
-                else
-                {
-                    if ((W(i - 1, k) && !W(i - 1, k - sz)) || (W(i + 1, k) && !W(i + 1, k - sz)))
-                    {
-                        return c;
-                    }
-                }
-                i += sx;
-                k += sz;
-            }
-        }
-
         float Heuristic(int c, int gi, int gk)
         {
             int ax = Math.Abs(c % nx - gi), az = Math.Abs(c / nx - gk);
@@ -1196,12 +988,7 @@ namespace UnityEngine.AI
             {
                 return new[] { start, end };
             }
-            // Jump point search on a flat floor (the same routes, far fewer cells looked at); A* otherwise.
-            var cells = uniform ? SearchJumpPoints(startCell, endCell) : null;
-            if (cells == null || cells.Count == 0)
-            {
-                cells = Search(startCell, endCell);
-            }
+            var cells = Search(startCell, endCell);
             if (cells.Count == 0)
             {
                 return new[] { start };
