@@ -248,9 +248,9 @@ public class LevelManager
     public void PrevLevel()
     {
         currLevelIdx -= 1;
-        if (currLevelIdx < 0)
+        if (currLevelIdx < 1)
         {
-            currLevelIdx = 0;
+            currLevelIdx = 1;
         }
         GotoLevelIdx(currLevelIdx, true);
     }

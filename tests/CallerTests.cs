@@ -267,4 +267,19 @@ public class CallerTests : GameTest
         Assert.Equal(160, G.levelManager.currLevelIdx);
         Assert.Equal(160, MyPlayerPrefs.GetInt("CurrLevelIdx", 0));
     }
+
+    [Fact]
+    public void J57_PrevLevelStopsAtLevelOne()
+    {
+        Boot();
+        G.levelManager.PrevLevel();
+        Assert.Equal((1, 1), (G.levelManager.currLevelIdx, MyPlayerPrefs.GetInt("CurrLevelIdx", 0)));
+        Assert.Equal("关卡 1", G.ui.topBar.levelLabel.text);
+        Assert.Empty(Engine.errors);
+
+        G.levelManager.GotoLevelIdx(3, true);
+        G.levelManager.PrevLevel();
+        Assert.Equal((2, 2), (G.levelManager.currLevelIdx, MyPlayerPrefs.GetInt("CurrLevelIdx", 0)));
+        Assert.Equal("关卡 2", G.ui.topBar.levelLabel.text);
+    }
 }

@@ -391,6 +391,13 @@ public class PageTests : GameTest
         var quit = UnityEngine.Object.FindObjectsOfType<QuitUI>().Single();
         Assert.True(quit.G_GengDuoJingCai.activeSelf && quit.G_GengDuoJingCai1.activeSelf);
         Assert.Contains("退出ui界面开始", Engine.log);
+        // A channel with its own exit screen takes Escape instead of the dialog.
+        Sdk.supportExit = true;
+        Engine.PressKey(KeyCode.Escape);
+        GameHost.Step();
+        Assert.Equal("PayManager.OpenExitGame", Sdk.calls.Last());
+        Assert.False(quit.Quit.activeSelf);
+        Sdk.supportExit = false;
         Engine.PressKey(KeyCode.Escape);
         GameHost.Step();
         Assert.True(quit.Quit.activeSelf);

@@ -176,7 +176,7 @@ namespace Obdatec
         public bool IsSupportExit()
         {
             SdkLog.Add("PayManager.IsSupportExit");
-            return false;
+            return Sdk.supportExit;
         }
 
         public void OpenExitGame()
@@ -201,6 +201,9 @@ namespace UnityEngine.StandIn
 
         /// <summary>What CoreManager.GetChannel returns ("" by default).</summary>
         public static string channel = "";
+
+        /// <summary>What PayManager.IsSupportExit returns: the channel has its own exit screen (false by default).</summary>
+        public static bool supportExit;
 
         /// <summary>Every SDK call, in order: "Manager.Method arg1 arg2 ...".</summary>
         public static IReadOnlyList<string> calls
@@ -249,6 +252,7 @@ namespace UnityEngine.StandIn
             readySlots.Clear();
             succeedingSlots.Clear();
             channel = "";
+            supportExit = false;
             Obdatec.SdkLog.calls.Clear();
         }
     }
