@@ -175,7 +175,7 @@ namespace HeadlessPlayer
         {
             var go = Asset("Beast", "Beast");
             Make.Body(go);
-            Make.Box(go, new Vector3(0.6f, 0.8f, 1.2f), new Vector3(0f, 0.4f, 0f), false);
+            Make.Box(go, new Vector3(0.6f, 1.4f, 1.2f), new Vector3(0f, 0.7f, 0f), false);
             go.AddComponent<PathFinderAgent>();
             var b = go.AddComponent<Beast>();
             b.model = Make.Go("Model", go);

@@ -66,7 +66,6 @@ namespace HeadlessPlayer
             var uiCam = camGo.AddComponent<Camera>();
             uiCam.orthographic = true;
             uiCam.orthographicSize = 960f;
-            uiCam.depth = 1f;
 
             var eventSystem = Make.Go("EventSystem");
             eventSystem.AddComponent<EventSystem>();
@@ -88,9 +87,6 @@ namespace HeadlessPlayer
             Make.Img(Make.Ui("ImageBannerRef", canvasRt, Make.Zero, new Vector2(1f, 0f), new Vector2(0f, 100f), new Vector2(0f, 200f)), false);
             CompletePage(ui, canvasRt);
 
-            var swift = Make.Full("SceneSwiftUI", canvasRt).gameObject.AddComponent<SceneSwiftUI>();
-            swift.background = Make.Img(Make.Full("Background", swift.transform), false, new Color(0f, 0f, 0f, 0f));
-
             var safe = Make.Ui("SafeArea", canvasRt, Make.Center, 0f, 0f, 1080f, 1920f);
             safe.gameObject.AddComponent<SafeArea>();
             TopBar(safe);
@@ -101,6 +97,9 @@ namespace HeadlessPlayer
             var skinBtn = Make.Ui("SkinButton", safe, Make.BottomLeft, 100f, 230f, 160f, 160f).gameObject.AddComponent<SkinButton>();
             skinBtn.button = Make.Btn("Button", skinBtn.transform, Make.Center, 0f, 0f, 140f, 140f);
             skinBtn.warning = Make.Img("Warning", skinBtn.button.transform, Make.TopRight, -10f, -10f, 40f, 40f).gameObject;
+            // The fade overlay lies over the HUD, so while it blocks input the HUD's buttons can't be tapped.
+            var swift = Make.Full("SceneSwiftUI", canvasRt).gameObject.AddComponent<SceneSwiftUI>();
+            swift.background = Make.Img(Make.Full("Background", swift.transform), false, new Color(0f, 0f, 0f, 0f));
 
             var cover = Make.Full("CoverPage", canvasRt);
             cover.gameObject.AddComponent<CoverPage>().button = Make.Btn(cover);
@@ -121,7 +120,6 @@ namespace HeadlessPlayer
             Make.Img("Finger", finger, Make.Center, 0f, 0f, 120f, 120f);
             Make.Inactive(Make.Full("FailedPage", canvasRt).gameObject).AddComponent<FailedPage>();
 
-            SyncPositions(canvasRt);
             ShowPiece();
         }
 
@@ -158,7 +156,9 @@ namespace HeadlessPlayer
             var scroll = Make.Ui("ScrollView", page, Make.Center, 0f, -80f, 1000f, 1500f);
             select.scrollRect = scroll.gameObject.AddComponent<ScrollRect>();
             select.grid = Make.Full("Grid", scroll).gameObject;
-            select.grid.AddComponent<GridLayoutGroup>();
+            var cells = select.grid.AddComponent<GridLayoutGroup>();
+            cells.cellSize = new Vector2(160f, 160f);
+            cells.spacing = new Vector2(40f, 40f);
 
             var slotRt = Make.Ui("SlotTemplate", page, Make.Center, 0f, 0f, 160f, 160f);
             var slot = slotRt.gameObject.AddComponent<LevelSelectSlot>();
@@ -269,6 +269,8 @@ namespace HeadlessPlayer
             s.page = rt.gameObject.AddComponent<T>();
             var gridRt = Make.Ui("Grid", rt, Make.Center, 0f, 100f, 900f, 900f);
             s.grid = gridRt.gameObject.AddComponent<GridLayoutGroup>();
+            s.grid.cellSize = new Vector2(250f, 250f);
+            s.grid.spacing = new Vector2(75f, 75f);
             var itemRt = Make.Ui("Item", gridRt, Make.Center, 0f, 0f, 250f, 250f);
             s.item = itemRt.gameObject.AddComponent<SkinItem>();
             s.item.btn = Make.Btn(itemRt);
@@ -363,23 +365,6 @@ namespace HeadlessPlayer
             r.matte = Make.Mat("Matte");
             Person.Build(go, out r.model0, out r.model1, out r.bones0, out r.bones1);
             return r;
-        }
-
-        /// <summary>
-        /// Gives every UI object the local position its layout puts it at (canvas units, origin at the
-        /// screen centre), so world positions of UI objects match what the UI camera sees.
-        /// </summary>
-        static void SyncPositions(RectTransform parent)
-        {
-            foreach (var child in parent.children)
-            {
-                if (child is RectTransform rt)
-                {
-                    var d = rt.PivotInCanvas() - parent.PivotInCanvas();
-                    rt.localPosition = new Vector3(d.x, d.y, 0f);
-                    SyncPositions(rt);
-                }
-            }
         }
 
         // ---------------------------------------------------------------- scene 2: the game

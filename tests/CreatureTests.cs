@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using HeadlessPlayer;
 using UnityEngine;
@@ -88,6 +89,31 @@ public class CreatureTests : GameTest
         Assert.False(beast.isDead);
         Assert.False(hunter.spear.isFlying);
         Assert.False(hunter.attackRange.gameObject.activeSelf);
+        Assert.Empty(Engine.errors);
+    }
+
+    [Fact]
+    public void HunterFacingABeastSpearsItAndLives()
+    {
+        // Level 13 from the data folder, with the hunter turned east, towards the beast's islet.
+        string bundled = Path.Combine(GameHost.DataPath, "Resources", "LevelData");
+        string data = Path.Combine(prefsDir, "Game", "Data");
+        string levels = Path.Combine(data, "Resources", "LevelData");
+        Directory.CreateDirectory(levels);
+        Directory.CreateDirectory(Path.Combine(prefsDir, "Game", "Thumb"));
+        File.Copy(Path.Combine(bundled, "Level13.png"), Path.Combine(levels, "Level13.png"));
+        File.WriteAllText(Path.Combine(levels, "Level13.txt"),
+            File.ReadAllText(Path.Combine(bundled, "Level13.txt")).Replace("\"rotation\":270", "\"rotation\":90"));
+        G.useDiskLevelData = true;
+        Settings.dataPath = data;
+        Boot(13);
+        GameHost.TapCover();
+        var hunter = Trap<Hunter>();
+        var beast = Trap<Beast>();
+        Assert.True(GameHost.RunUntil(() => hunter.spear.isFlying, 60));
+        Assert.Same(beast.gameObject, hunter.spear.target);
+        Assert.True(GameHost.RunUntil(() => beast.isDead, 60));
+        Assert.False(hunter.isDead);
         Assert.Empty(Engine.errors);
     }
 

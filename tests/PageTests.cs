@@ -39,6 +39,15 @@ public class PageTests : GameTest
         GameHost.Tap(G.ui.levelSelectUI.skinBtn);
     }
 
+    /// <summary>The unlock page shown over the skin page takes a tap once its skin has scaled in.</summary>
+    static void DismissUnlockPage()
+    {
+        Assert.False(Engine.Tap(G.ui.skinPage.closeBtn));
+        Engine.Frames(60);
+        GameHost.Tap(G.ui.unlockPage.button);
+        Assert.False(G.ui.unlockPage.gameObject.activeSelf);
+    }
+
     /// <summary>Runs until the swipe view rests and the purchase buttons have switched, then checks the page.</summary>
     static void Page(int page)
     {
@@ -173,8 +182,7 @@ public class PageTests : GameTest
         GameHost.Tap(sp.purchaseBtn);
         Assert.True(sp.isUnlocking);
         Assert.False(sp.freeBtn.enabled);
-        GameHost.Tap(G.ui.skinPage.closeBtn);
-        Assert.True(G.ui.skinPage.gameObject.activeSelf);
+        Assert.False(Engine.Tap(G.ui.skinPage.closeBtn));
         Assert.True(GameHost.RunUntil(() => !sp.isUnlocking, 400));
         GameHost.Step();
         int skin = G.record.rescuerSkin;
@@ -184,6 +192,7 @@ public class PageTests : GameTest
         Assert.Equal(skin, G.showPiece.rescuerSkinIdx);
         Assert.True(G.ui.unlockPage.gameObject.activeSelf);
         Assert.Equal(skin, G.ui.unlockPage.rescuerSkinIdx);
+        DismissUnlockPage();
         // Issue 9: the free button is enabled again once the unlock is over.
         Assert.True(sp.freeBtn.enabled);
 
@@ -232,6 +241,7 @@ public class PageTests : GameTest
         Assert.Equal((0, skin, 127 | 1 << skin, 4), (Saved("CoinCount"), Saved("HeliSkin"), Saved("UnlockHeliSkin"), Saved("CurrLevelIdx")));
         Assert.Same(heli.mats[skin], heli.top.GetComponent<MeshRenderer>().sharedMaterial);
         Assert.Equal(skin, G.ui.unlockPage.heliSkinIdx);
+        DismissUnlockPage();
 
         // Eight owned cost 160 coins: nothing happens. The free button works after the draw.
         Assert.False(Engine.Tap(hp.purchaseBtn));
@@ -308,7 +318,8 @@ public class PageTests : GameTest
         Assert.Equal(0.25f, ls.scrollRect.verticalNormalizedPosition);
         ls.scrollRect.verticalNormalizedPosition = 0.6f;
         Assert.Equal(0.6f, PlayerPrefs.GetFloat("LevelSelectUI_ViewY", 1f));
-        GameHost.Tap(ls.bg);
+        // The background shows beside the grid of slots.
+        Assert.True(Engine.TapAt(new Vector2(20f, 960f)));
         Assert.False(ls.gameObject.activeSelf);
 
         GameHost.Tap(G.ui.topBar.levelBtn);

@@ -129,6 +129,8 @@ public class ProgressTests : GameTest
         MyPlayerPrefs.SetInt("DiamondCount", 5);
         MyPlayerPrefs.SetInt("CoinCount", 7);
         Boot(3);
+        // The cover lies over the HUD.
+        Assert.False(Engine.Tap(G.ui.retryBtn.button));
         GameHost.TapCover();
 
         Assert.False(G.ui.coverPage.gameObject.activeSelf);

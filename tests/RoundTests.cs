@@ -281,6 +281,8 @@ public class RoundTests : GameTest
         Assert.True(GameHost.RunUntil(() => Engine.log.Contains("过关失败"), 120));
         Assert.InRange(Time.time - dead, 0.8f, 0.85f);
         Assert.InRange(G.ui.sceneSwiftUI.background.color.a, 0.45f, 0.55f);
+        // The fade lies over the HUD: Retry can't be tapped, the automatic retry follows.
+        Assert.False(Engine.Tap(G.ui.retryBtn.button));
         Assert.Contains("ADManager.OpenAd level_fail", Sdk.calls);
         int fail = Sdk.calls.ToList().IndexOf("TjManager.FailLevel level_24");
         Assert.True(fail >= 0);

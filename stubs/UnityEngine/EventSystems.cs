@@ -95,31 +95,49 @@ namespace UnityEngine.EventSystems
             return GraphicAt(pos) != null;
         }
 
-        /// <summary>The first raycast-target Graphic whose screen rect holds the point, or null.</summary>
+        /// <summary>
+        /// The topmost active, enabled raycast-target Graphic whose screen rect holds the point, or null.
+        /// Canvases with a camera are drawn first, overlay canvases over them; inside a canvas a later
+        /// sibling is drawn over an earlier one and a child over its parent.
+        /// </summary>
         internal static Graphic GraphicAt(Vector2 screenPos)
         {
-            foreach (var g in Object.FindObjectsOfType<Graphic>())
+            Graphic top = null;
+            foreach (bool overlay in new[] { false, true })
             {
-                if (g.destroyed || !g.isActiveAndEnabled || !g.raycastTarget)
+                foreach (var canvas in Object.FindObjectsOfType<Canvas>())
                 {
-                    continue;
-                }
-                var rt = g.transform as RectTransform;
-                if (rt == null)
-                {
-                    continue;
-                }
-                var canvas = g.GetComponentInParent<Canvas>();
-                if (canvas == null || !canvas.enabled)
-                {
-                    continue;
-                }
-                if (rt.ScreenRect().Contains(screenPos))
-                {
-                    return g;
+                    var t = canvas.transform;
+                    if ((canvas.worldCamera == null) == overlay && (t.parent == null || t.parent.GetComponentInParent<Canvas>() == null))
+                    {
+                        top = TopmostIn(t, screenPos) ?? top;
+                    }
                 }
             }
-            return null;
+            return top;
+        }
+
+        static Graphic TopmostIn(Transform t, Vector2 screenPos)
+        {
+            var canvas = t.GetComponent<Canvas>();
+            if (!t.gameObject.activeInHierarchy || canvas != null && !canvas.enabled)
+            {
+                return null;
+            }
+            Graphic top = null;
+            foreach (var c in t.gameObject.components)
+            {
+                if (c is Graphic g && !g.destroyed && g.enabled && g.raycastTarget && t is RectTransform rt
+                    && rt.ScreenRect().Contains(screenPos))
+                {
+                    top = g;
+                }
+            }
+            foreach (var child in t.children)
+            {
+                top = TopmostIn(child, screenPos) ?? top;
+            }
+            return top;
         }
     }
 }
@@ -194,28 +212,19 @@ namespace UnityEngine
             {
                 return new Vector2(pivot.x * size.x, pivot.y * size.y);
             }
-            var ap = anchoredPosition;
-            if (parent is RectTransform p)
-            {
-                var pr = p.rect;
-                var pp = p.PivotInCanvas();
-                float minX = pr.x + anchorMin.x * pr.width;
-                float maxX = pr.x + anchorMax.x * pr.width;
-                float minY = pr.y + anchorMin.y * pr.height;
-                float maxY = pr.y + anchorMax.y * pr.height;
-                return new Vector2(pp.x + minX + (maxX - minX) * pivot.x + ap.x,
-                    pp.y + minY + (maxY - minY) * pivot.y + ap.y);
-            }
-            // A plain Transform in between: place the pivot relative to the nearest RectTransform's pivot.
+            // Local positions from the nearest RectTransform above, plain Transforms in between adding theirs.
+            Vector2 p = localPosition;
             for (var t = parent; t != null; t = t.parent)
             {
                 if (t is RectTransform outer)
                 {
                     var op = outer.PivotInCanvas();
-                    return new Vector2(op.x + ap.x, op.y + ap.y);
+                    return new Vector2(op.x + p.x, op.y + p.y);
                 }
+                var lp = t.localPosition;
+                p = new Vector2(p.x + lp.x, p.y + lp.y);
             }
-            return ap;
+            return p;
         }
 
         /// <summary>This rect on the screen, in pixels (rotation and scale of UI elements ignored).</summary>
@@ -234,9 +243,8 @@ namespace UnityEngine.StandIn
     public static partial class Engine
     {
         /// <summary>
-        /// Clicks a button as the EventSystem does: fires onClick only when the button's object is
-        /// active in the hierarchy, the Button is enabled and interactable, and an EventSystem is
-        /// current. Returns whether it fired.
+        /// Taps a button's screen centre: fires onClick only when that tap reaches this button (see
+        /// TapAt) and the button is interactable. Returns whether it fired.
         /// </summary>
         public static bool Tap(Button button)
         {
@@ -244,12 +252,35 @@ namespace UnityEngine.StandIn
             {
                 return false;
             }
+            return ButtonAt(ScreenCenter((RectTransform)button.transform)) == button && button.Press();
+        }
+
+        /// <summary>Taps a screen point (pixels); the Button the tap reaches fires. Returns whether one fired.</summary>
+        public static bool TapAt(Vector2 screenPos)
+        {
+            var button = ButtonAt(screenPos);
+            return button != null && button.Press();
+        }
+
+        // As the EventSystem hands a tap on: with an EventSystem current and the point on the screen,
+        // the nearest active, enabled Button at or above the topmost raycast target there.
+        static Button ButtonAt(Vector2 at)
+        {
             var es = EventSystem.current;
-            if (es == null || !es.isActiveAndEnabled)
+            if (es == null || !es.isActiveAndEnabled || at.x < 0 || at.y < 0 || at.x >= Screen.width || at.y >= Screen.height)
             {
-                return false;
+                return null;
             }
-            return button.Press();
+            var hit = EventSystem.GraphicAt(at);
+            for (var t = hit == null ? null : hit.transform; t != null; t = t.parent)
+            {
+                var b = t.GetComponent<Button>();
+                if (b != null && b.isActiveAndEnabled)
+                {
+                    return b;
+                }
+            }
+            return null;
         }
 
         /// <summary>The pixel centre of a UI element on the screen (e.g. to place the mouse on it).</summary>

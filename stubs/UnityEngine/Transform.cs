@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Transform and RectTransform: local/world position, rotation and
-// scale through the parent chain, sibling order, Find, LookAt; RectTransform keeps its layout.
+// scale through the parent chain, sibling order, Find, LookAt; RectTransform keeps its layout, its
+// local position measured from its anchors.
 using System.Collections.Generic;
 using UnityEngine.StandIn;
 
@@ -16,7 +17,7 @@ namespace UnityEngine
         internal void ReplaceTransform(Transform old)
         {
             _parent = old._parent;
-            _localPosition = old._localPosition;
+            localPosition = old._localPosition;
             _localRotation = old._localRotation;
             _localScale = old._localScale;
             children.AddRange(old.children);
@@ -27,7 +28,7 @@ namespace UnityEngine
             old.destroyed = true;
         }
 
-        public Vector3 localPosition
+        public virtual Vector3 localPosition
         {
             get { return _localPosition; }
             set { _localPosition = value; }
@@ -47,8 +48,8 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get { return _parent == null ? _localPosition : _parent.TransformPoint(_localPosition); }
-            set { _localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); }
+            get { return _parent == null ? localPosition : _parent.TransformPoint(localPosition); }
+            set { localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); }
         }
 
         public Quaternion rotation
@@ -194,14 +195,14 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 p)
         {
-            var local = _localPosition + _localRotation * Vector3.Scale(_localScale, p);
+            var local = localPosition + _localRotation * Vector3.Scale(_localScale, p);
             return _parent == null ? local : _parent.TransformPoint(local);
         }
 
         internal Vector3 InverseTransformPoint(Vector3 p)
         {
             var inParent = _parent == null ? p : _parent.InverseTransformPoint(p);
-            var v = Quaternion.Inverse(_localRotation) * (inParent - _localPosition);
+            var v = Quaternion.Inverse(_localRotation) * (inParent - localPosition);
             return new Vector3(Div(v.x, _localScale.x), Div(v.y, _localScale.y), Div(v.z, _localScale.z));
         }
     }
@@ -227,6 +228,37 @@ namespace UnityEngine
         {
             get { return _anchoredPosition; }
             set { _anchoredPosition = value; }
+        }
+
+        /// <summary>
+        /// The pivot's place from the parent's pivot: the anchors' reference point on the parent's rect
+        /// (the anchors blended by the pivot) plus anchoredPosition, so the two are one position.
+        /// Transform keeps only z.
+        /// </summary>
+        public override Vector3 localPosition
+        {
+            get
+            {
+                var r = AnchorReference();
+                return new Vector3(r.x + _anchoredPosition.x, r.y + _anchoredPosition.y, base.localPosition.z);
+            }
+            set
+            {
+                var r = AnchorReference();
+                _anchoredPosition = new Vector2(value.x - r.x, value.y - r.y);
+                base.localPosition = new Vector3(0f, 0f, value.z);
+            }
+        }
+
+        Vector2 AnchorReference()
+        {
+            if (!(parent is RectTransform p))
+            {
+                return default(Vector2);
+            }
+            var pr = p.rect;
+            return new Vector2(pr.x + Mathf.Lerp(anchorMin.x, anchorMax.x, pivot.x) * pr.width,
+                pr.y + Mathf.Lerp(anchorMin.y, anchorMax.y, pivot.y) * pr.height);
         }
 
         public Vector2 sizeDelta

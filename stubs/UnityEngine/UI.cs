@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.UI (uGUI): Graphic/Image/RawImage keep colour, raycast target, sprite
 // and texture; Button with a working onClick; CanvasScaler's reference resolution; ScrollRect's
-// normalized position and onValueChanged; GridLayoutGroup as a marker. Nothing is drawn or laid out
-// here (screen rects are in EventSystems.cs).
+// normalized position and onValueChanged; GridLayoutGroup's cell layout. Nothing is drawn here
+// (screen rects are in EventSystems.cs).
 using System;
 using UnityEngine.Events;
 
@@ -157,7 +157,31 @@ namespace UnityEngine.UI
         }
     }
 
+    /// <summary>
+    /// Lays its active children out as uGUI's default grid does (as many columns as fit the width,
+    /// rows from the upper left): each child gets cellSize and its cell's place, once a frame.
+    /// </summary>
     public class GridLayoutGroup : MonoBehaviour
     {
+        internal Vector2 cellSize = new Vector2(100, 100);
+        internal Vector2 spacing;
+
+        void LateUpdate()
+        {
+            var rt = (RectTransform)transform;
+            int columns = Math.Max(1, (int)((rt.rect.width + spacing.x) / (cellSize.x + spacing.x)));
+            int i = 0;
+            foreach (var t in rt.children)
+            {
+                if (t is RectTransform child && child.gameObject.activeSelf)
+                {
+                    child.anchorMin = child.anchorMax = new Vector2(0f, 1f);
+                    child.sizeDelta = cellSize;
+                    child.anchoredPosition = new Vector2((i % columns) * (cellSize.x + spacing.x) + cellSize.x * child.pivot.x,
+                        -(i / columns) * (cellSize.y + spacing.y) - cellSize.y * (1f - child.pivot.y));
+                    i++;
+                }
+            }
+        }
     }
 }
