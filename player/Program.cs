@@ -96,9 +96,14 @@ namespace HeadlessPlayer
             }
             if (G.record.levelCoinCount != lastCoins || G.record.levelDiamondCount != lastDiamonds)
             {
+                // The counters also drop to 0 when a level starts: only a rise is a pickup.
+                bool picked = G.record.levelCoinCount > lastCoins || G.record.levelDiamondCount > lastDiamonds;
                 lastCoins = G.record.levelCoinCount;
                 lastDiamonds = G.record.levelDiamondCount;
-                Say("picked up: coins " + lastCoins + ", diamonds " + lastDiamonds);
+                if (picked)
+                {
+                    Say("picked up: coins " + lastCoins + ", diamonds " + lastDiamonds);
+                }
             }
             bool complete = G.ui.completePage.activeSelf;
             if (complete != lastComplete)

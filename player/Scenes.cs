@@ -432,7 +432,6 @@ namespace HeadlessPlayer
 
             var builder = Make.Go("NavMeshBuilder", (Transform)null, 16f, 0f, 24f).AddComponent<LocalNavMeshBuilder>();
             builder.size = new Vector3(80f, 20f, 100f);
-            builder.updateInterval = 0f;
 
             var level = Make.Go("Level").AddComponent<Level>();
             level.helicopter = heli;

@@ -5,15 +5,13 @@ using UnityEngine.AI;
 
 /// <summary>
 /// Keeps a runtime NavMesh built from the enabled NavMeshSourceTag meshes inside a box of the given
-/// size around tracked (this object when unset). It is rebuilt after the frame's Update every
-/// updateInterval seconds (0: every frame), so painted ground joins the NavMesh, and
-/// onNavMeshUpdate is called after each rebuild.
+/// size around this object. It is rebuilt after every frame's Update (the build keeps the NavMesh
+/// when nothing changed), so painted ground joins the NavMesh, and onNavMeshUpdate is called after
+/// each rebuild.
 /// </summary>
 public class LocalNavMeshBuilder : MonoBehaviour
 {
-    public Transform tracked;
     public Vector3 size = new Vector3(200f, 20f, 200f);
-    public float updateInterval = 0f;
 
     /// <summary>
     /// Called after each rebuild; PaintModule counts these to re-plan once the painted ground is in.
@@ -23,7 +21,6 @@ public class LocalNavMeshBuilder : MonoBehaviour
     private NavMeshData navMeshData;
     private NavMeshDataInstance instance;
     private List<NavMeshBuildSource> sources = new List<NavMeshBuildSource>();
-    private float updateTick;
 
     void OnEnable ()
     {
@@ -31,7 +28,6 @@ public class LocalNavMeshBuilder : MonoBehaviour
             navMeshData = new NavMeshData();
         }
         instance = NavMesh.AddNavMeshData(navMeshData);
-        updateTick = 0;
         UpdateNavMesh();
     }
 
@@ -42,11 +38,7 @@ public class LocalNavMeshBuilder : MonoBehaviour
 
     void LateUpdate ()
     {
-        updateTick += Time.deltaTime;
-        if (updateTick >= updateInterval) {
-            updateTick = 0;
-            UpdateNavMesh();
-        }
+        UpdateNavMesh();
     }
 
     /// <summary>
@@ -63,7 +55,6 @@ public class LocalNavMeshBuilder : MonoBehaviour
 
     Bounds GetBounds ()
     {
-        Vector3 center = tracked ? tracked.position : transform.position;
-        return new Bounds(center, size);
+        return new Bounds(transform.position, size);
     }
 }

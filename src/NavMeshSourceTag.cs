@@ -33,8 +33,6 @@ public class NavMeshSourceTag : MonoBehaviour
     public static void Collect (List<NavMeshBuildSource> sources)
     {
         sources.Clear();
-        // Tags destroyed without OnDisable (e.g. when the engine is reset) are dropped here.
-        tags.RemoveAll(t => !t);
 
         foreach (var tag in tags) {
             var meshFilter = tag.GetComponent<MeshFilter>();
@@ -50,7 +48,6 @@ public class NavMeshSourceTag : MonoBehaviour
             source.shape = NavMeshBuildSourceShape.Mesh;
             source.sourceObject = mesh;
             source.component = meshFilter;
-            source.area = 0;
             sources.Add(source);
         }
     }

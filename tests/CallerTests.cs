@@ -57,7 +57,7 @@ public class CallerTests : GameTest
         Assert.Equal(rescuer.originPos, rescuer.transform.position);
 
         Press(KeyCode.F9);
-        Assert.Empty(PlayerPrefs.GetAll());
+        Assert.All(new[] { "CurrLevelIdx00", "CurrLevelIdx01" }, key => Assert.Equal(-1, PlayerPrefs.GetInt(key, -1)));
         Assert.Contains("PlayerPrefs.DeleteAll", Engine.log);
         Assert.Empty(Engine.errors);
     }

@@ -7,7 +7,7 @@ using Xunit;
 
 /// <summary>
 /// Rocks and the hazard traps in a round driven as the player drives it: rocks (level 8), vulcano (9),
-/// steam (10), tornado (11), bomb (21) and swirl (22).
+/// steam (10), tornado (11) and swirl (22); the bomb is in RoundTests (level 24).
 /// </summary>
 public class HazardTests : GameTest
 {
@@ -170,22 +170,6 @@ public class HazardTests : GameTest
         GameHost.Drag(R0.transform.position, Px(24, 12));
         Assert.True(GameHost.RunUntil(() => G.ui.completePage.activeSelf, 600));
         Assert.Equal(1, G.level.retryCount);
-        Assert.Empty(Engine.errors);
-    }
-
-    [Fact]
-    public void BombExplodesUnderTheLeader()
-    {
-        Boot(21);
-        GameHost.TapCover();
-        var bomb = Trap<Bomb>();
-
-        StrokeToSufferer();
-        Assert.True(GameHost.RunUntil(() => bomb.hasExploded, 60));
-        Assert.Equal(new[] { "Action" }, bomb.anim.triggers);
-        Assert.True(R0.isDead && G.level.rescuer1.isDead);
-        Assert.Contains(R0.rigid.forces, f => f.force.y > 0);
-        AssertLost();
         Assert.Empty(Engine.errors);
     }
 

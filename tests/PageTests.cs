@@ -111,7 +111,9 @@ public class PageTests : GameTest
         MyPlayerPrefs.SetInt("UnlockRescuerSkin", 511);
         MyPlayerPrefs.SetInt("UnlockHeliSkin", 511);
         Start(1);
+        Assert.False(G.ui.bannerMask.activeSelf);
         Assert.True(GameHost.PlayToWin(1500));
+        Assert.True(G.ui.bannerMask.activeSelf);
         Engine.Frames(30);
         skinBtn = G.ui.skinBtn;
         Assert.Equal(0f, skinBtn.button.transform.localPosition.x);
@@ -121,6 +123,7 @@ public class PageTests : GameTest
         int n = Sdk.calls.Count;
         GameHost.Tap(skinBtn.button);
         Assert.True(G.ui.skinPage.gameObject.activeSelf);
+        Assert.False(G.ui.bannerMask.activeSelf);
         Assert.Equal(new[] { "ADManager.CloseAd yuans", "ADManager.OpenAd banner" }, Sdk.calls.Skip(n).Where(c => c.StartsWith("ADManager.")).Where(c => !c.Contains("IsAdReady")));
         Assert.Empty(Engine.errors);
     }

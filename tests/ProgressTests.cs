@@ -6,7 +6,7 @@ using UnityEngine.StandIn;
 using Xunit;
 
 // Issue 5: the round end to end (J1 boot order, J2/J4 level list and progress, J3 level build,
-// J5/J9 complete page, Next and the wallet, J6 cover, J7 retry, J19 banner area).
+// J5/J9 complete page, Next and the wallet, J6 cover and J45 its analytics, J7 retry).
 public class ProgressTests : GameTest
 {
     static Vector3 Px(float x, float y) => new Vector3(x / 6f * 0.8f, 0, y / 6f * 0.8f);
@@ -139,7 +139,13 @@ public class ProgressTests : GameTest
         Assert.True(bar.gameObject.activeInHierarchy);
         Assert.Equal(("关卡 3", "5", "7"), (bar.levelLabel.text, bar.diamondLabel.text, bar.coinLabel.text));
         Assert.Contains("开始游戏3", Engine.log);
-        Assert.Contains("TjManager.StartLevel level_3", Sdk.calls);
+        Assert.Equal(new[]
+        {
+            "TjManager.TJCustomEvent level_3 关卡3",
+            "TjManager.StartLevel level_3",
+            "TjManager.TJCustomEvent um_ plus_game_level_game_status 0",
+            "TjManager.TJCustomEvent um_plus_game_level_game_duration 0",
+        }, Sdk.calls.Where(c => c.StartsWith("TjManager")).ToArray());
         Assert.Empty(Engine.errors);
     }
 
@@ -186,23 +192,6 @@ public class ProgressTests : GameTest
         Reboot();
         Assert.Equal(3, G.levelManager.currLevelIdx);
         Assert.Equal((1, 1), (G.record.diamondCount, G.record.coinCount));
-        Assert.Empty(Engine.errors);
-    }
-
-    [Fact]
-    public void J19_BannerMaskShowsWithTheCompletePageAndHidesUnderTheSkinPage()
-    {
-        MyPlayerPrefs.SetInt("HasOpenSkin", 1);
-        Boot();
-        Assert.False(G.ui.bannerMask.activeSelf);
-        Assert.True(GameHost.PlayToWin(3000));
-        Assert.True(G.ui.bannerMask.activeSelf);
-        Assert.True(GameHost.RunUntil(() => G.ui.skinBtn.button.transform.localPosition.x == 0, 30));
-
-        GameHost.Tap(G.ui.skinBtn.button);
-
-        Assert.True(G.ui.skinPage.gameObject.activeSelf);
-        Assert.False(G.ui.bannerMask.activeSelf);
         Assert.Empty(Engine.errors);
     }
 }

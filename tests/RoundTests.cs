@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-/// <summary>The round from the cover tap to the win or the lost retry (issue 5: J20-J28, J44, J45).</summary>
+/// <summary>The round from the cover tap to the win or the lost retry (issue 5: J20-J28, J44).</summary>
 public class RoundTests : GameTest
 {
     static Vector3 Leader => G.level.rescuer0.transform.position;
@@ -191,6 +191,33 @@ public class RoundTests : GameTest
         Assert.Empty(Engine.errors);
     }
 
+    // J23 on a phone: the stroke comes from a finger.
+    [Fact]
+    public void OnAPhoneAFingerStrokePaintsAndWinsWhileAMouseDragPaintsNothing()
+    {
+        Settings.platform = RuntimePlatform.Android;
+        Play(1);
+        var before = (byte[,])G.level.farmGroup.globalGrid.Clone();
+        GameHost.Drag(Leader, Sufferer);
+        Assert.Equal(before, G.level.farmGroup.globalGrid);
+
+        var from = Leader;
+        var to = Sufferer;
+        Engine.SetTouch(Camera.main.WorldToScreenPoint(from), 0, TouchPhase.Began);
+        GameHost.Step();
+        for (float t = 0.05f; t <= 1f; t += 0.05f)
+        {
+            Engine.SetTouch(Camera.main.WorldToScreenPoint(Vector3.Lerp(from, to, t)), 0, TouchPhase.Moved);
+            GameHost.Step();
+        }
+        Engine.SetTouch(Camera.main.WorldToScreenPoint(to), 0, TouchPhase.Ended);
+        GameHost.Step();
+        Engine.ClearTouches();
+        Assert.NotEqual(before, G.level.farmGroup.globalGrid);
+        Assert.True(GameHost.RunUntil(() => G.ui.completePage.activeSelf, 1500));
+        Assert.Empty(Engine.errors);
+    }
+
     // J24, shortest mode
     [Fact]
     public void TeamWalksTheNavPathWithTheSecondBearerBehind()
@@ -277,6 +304,7 @@ public class RoundTests : GameTest
         Assert.True(GameHost.RunUntil(() => G.level.rescuer0.isDead, 300));
         Assert.True(G.level.rescuer1.isDead);
         Assert.Contains("Action", bomb.anim.triggers);
+        Assert.Contains(G.level.rescuer0.rigid.forces, f => f.force.y > 0);
         float dead = Time.time;
         Assert.True(GameHost.RunUntil(() => Engine.log.Contains("过关失败"), 120));
         Assert.InRange(Time.time - dead, 0.8f, 0.85f);
@@ -339,21 +367,5 @@ public class RoundTests : GameTest
         Assert.Equal(42, water.sizeZ);
         Near(new Vector3(3.2f, -0.18f, 4.8f), water.transform.localPosition);
         Assert.Empty(Engine.errors);
-    }
-
-    // J45
-    [Fact]
-    public void CoverTapEntersTheLevelInAnalytics()
-    {
-        Boot(3);
-        GameHost.TapCover();
-        Assert.Equal(new[]
-        {
-            "TjManager.TJCustomEvent level_3 关卡3",
-            "TjManager.StartLevel level_3",
-            "TjManager.TJCustomEvent um_ plus_game_level_game_status 0",
-            "TjManager.TJCustomEvent um_plus_game_level_game_duration 0",
-        }, Sdk.calls.Where(c => c.StartsWith("TjManager")).ToArray());
-        Assert.Contains("开始游戏3", Engine.log);
     }
 }

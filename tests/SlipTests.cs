@@ -1,16 +1,8 @@
-using System.IO;
 using UnityEngine;
-using UnityEngine.StandIn;
 using Xunit;
 
-public class SlipTests
+public class SlipTests : GameTest
 {
-    public SlipTests()
-    {
-        Settings.SetDefaultPaths(null, Path.Combine(Path.GetTempPath(), "slip-tests-" + System.Guid.NewGuid().ToString("N")));
-        Engine.Reset();
-    }
-
     [Fact]
     public void SkinMasksAnswerPerBitAndCountsFollow()
     {

@@ -25,8 +25,6 @@ namespace LPWAsset
             int nx = Mathf.Max(0, sizeX);
             int nz = Mathf.Max(0, sizeZ);
             var verts = new List<Vector3>();
-            var uvs = new List<Vector2>();
-            var normals = new List<Vector3>();
             var tris = new List<int>();
             if (nx > 0 && nz > 0)
             {
@@ -35,8 +33,6 @@ namespace LPWAsset
                     for (int x = 0; x <= nx; x++)
                     {
                         verts.Add(new Vector3(x - nx * 0.5f, 0f, z - nz * 0.5f));
-                        uvs.Add(new Vector2((float)x / nx, (float)z / nz));
-                        normals.Add(Vector3.up);
                     }
                 }
                 for (int z = 0; z < nz; z++)
@@ -60,8 +56,6 @@ namespace LPWAsset
             mesh.name = "LowPolyWater";
             mesh.SetVertices(verts);
             mesh.SetTriangles(tris, 0);
-            mesh.SetUVs(0, uvs);
-            mesh.SetNormals(normals);
             mesh.RecalculateBounds();
             var filter = GetComponent<MeshFilter>();
             if (filter == null)

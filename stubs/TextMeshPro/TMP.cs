@@ -8,18 +8,11 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    /// <summary>TMP's values: horizontal bits Left 1, Center 2, Right 4; vertical Top 256, Middle 512, Bottom 1024.</summary>
+    /// <summary>TMP's values: horizontal bits Left 1, Center 2; vertical Middle 512.</summary>
     public enum TextAlignmentOptions
     {
-        TopLeft = 257,
-        Top = 258,
-        TopRight = 260,
         Left = 513,
-        Center = 514,
-        Right = 516,
-        BottomLeft = 1025,
-        Bottom = 1026,
-        BottomRight = 1028
+        Center = 514
     }
 
     public class TMP_Text : Graphic

@@ -108,10 +108,6 @@ namespace UnityEngine.AI
         public NavMeshBuildSourceShape shape { internal get; set; }
         public Object sourceObject { internal get; set; }
         public Component component { internal get; set; }
-        public int area
-        {
-            set { }
-        }
     }
 
     /// <summary>
@@ -129,7 +125,6 @@ namespace UnityEngine.AI
     public sealed class NavMeshData : Object
     {
         [NonSerialized] internal NavGrid grid;
-        [NonSerialized] internal int version;
         [NonSerialized] internal List<NavGrid.SourceKey> lastKeys;
 
         public NavMeshData()
@@ -173,7 +168,6 @@ namespace UnityEngine.AI
             }
             data.grid = NavGrid.Build(buildSettings, sources, localBounds, data.position, data.rotation);
             data.lastKeys = keys;
-            data.version++;
             return true;
         }
     }
@@ -185,8 +179,6 @@ namespace UnityEngine.AI
 
         static readonly List<KeyValuePair<int, NavMeshData>> loaded = new List<KeyValuePair<int, NavMeshData>>();
         static int nextId;
-        static NavGrid merged;
-        static string mergedKey;
 
         public static NavMeshDataInstance AddNavMeshData(NavMeshData navMeshData)
         {
@@ -229,40 +221,25 @@ namespace UnityEngine.AI
             loaded.RemoveAll(p => p.Key == id);
         }
 
-        /// <summary>The walkable grid of every loaded NavMeshData, merged when there are several.</summary>
+        /// <summary>
+        /// The walkable grid of the loaded NavMeshData (the game loads one; with several, the first
+        /// loaded that has a walkable grid).
+        /// </summary>
         internal static NavGrid ActiveGrid()
         {
-            var grids = new List<NavGrid>();
-            string key = "";
             foreach (var pair in loaded)
             {
                 if (!Object.IsNull(pair.Value) && pair.Value.grid != null && pair.Value.grid.Count > 0)
                 {
-                    grids.Add(pair.Value.grid);
-                    key += pair.Key + ":" + pair.Value.version + ";";
+                    return pair.Value.grid;
                 }
             }
-            if (grids.Count == 0)
-            {
-                return null;
-            }
-            if (grids.Count == 1)
-            {
-                return grids[0];
-            }
-            if (merged == null || mergedKey != key)
-            {
-                merged = NavGrid.Merge(grids);
-                mergedKey = key;
-            }
-            return merged;
+            return null;
         }
 
         internal static void Reset()
         {
             loaded.Clear();
-            merged = null;
-            mergedKey = null;
         }
     }
 
@@ -529,41 +506,6 @@ namespace UnityEngine.AI
                     }
                 }
             }
-        }
-
-        internal static NavGrid Merge(List<NavGrid> grids)
-        {
-            var g = new NavGrid { cell = float.MaxValue, climb = 0f };
-            float minX = float.MaxValue, minZ = float.MaxValue, maxX = float.MinValue, maxZ = float.MinValue;
-            foreach (var s in grids)
-            {
-                g.cell = Math.Min(g.cell, s.cell);
-                g.climb = Math.Max(g.climb, s.climb);
-                minX = Math.Min(minX, s.x0);
-                minZ = Math.Min(minZ, s.z0);
-                maxX = Math.Max(maxX, s.x0 + s.nx * s.cell);
-                maxZ = Math.Max(maxZ, s.z0 + s.nz * s.cell);
-            }
-            g.Cover(minX, minZ, maxX, maxZ);
-            for (int k = 0; k < g.nz; k++)
-            {
-                for (int i = 0; i < g.nx; i++)
-                {
-                    float px = g.x0 + (i + 0.5f) * g.cell, pz = g.z0 + (k + 0.5f) * g.cell;
-                    float h = float.NaN;
-                    foreach (var s in grids)
-                    {
-                        int si = s.CellAt(px, pz);
-                        if (si >= 0 && !float.IsNaN(s.height[si]) && (float.IsNaN(h) || s.height[si] > h))
-                        {
-                            h = s.height[si];
-                        }
-                    }
-                    g.height[k * g.nx + i] = h;
-                }
-            }
-            g.Label();
-            return g;
         }
 
         /// <summary>Works out which neighbours each cell steps to, then labels the connected walkable areas.</summary>

@@ -2,7 +2,6 @@
 // RenderTexture and FilterMode: prefs kept in a JSON file, Unity's JSON field rules, assets read
 // from Application.dataPath/Resources, textures as plain Color32 arrays (bottom row first).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -92,30 +91,6 @@ namespace UnityEngine
             Write();
         }
 
-        internal static bool HasKey(string key)
-        {
-            return key != null && (store.ints.ContainsKey(key) || store.floats.ContainsKey(key) || store.strings.ContainsKey(key));
-        }
-
-        /// <summary>Every key with its value (int, float or string), for tests.</summary>
-        internal static Dictionary<string, object> GetAll()
-        {
-            var all = new Dictionary<string, object>();
-            foreach (var p in store.ints)
-            {
-                all[p.Key] = p.Value;
-            }
-            foreach (var p in store.floats)
-            {
-                all[p.Key] = p.Value;
-            }
-            foreach (var p in store.strings)
-            {
-                all[p.Key] = p.Value;
-            }
-            return all;
-        }
-
         /// <summary>Reads the file under the current persistentDataPath again (empty when absent or unreadable).</summary>
         internal static void Reload()
         {
@@ -165,17 +140,17 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Unity's JSON rules over Newtonsoft's reader and writer: fields only (public or
-    /// [SerializeField], not [NonSerialized], static or readonly), base class fields first; nested
-    /// [Serializable] classes/structs and the engine's value structs; rank-1 arrays and List&lt;T&gt;;
-    /// enums as integers. Multidimensional arrays, dictionaries, delegates and Object references
-    /// are skipped.
+    /// Unity's JSON rules over Newtonsoft's reader and writer, as far as the level files need them:
+    /// the serialized fields (FieldRule: public or [SerializeField], not [NonSerialized], static or
+    /// readonly), base class fields first, of type int, byte, float, bool, string, enum (as its
+    /// integer), [Serializable] class or struct, or a rank-1 array of these. Fields of other types
+    /// (multidimensional arrays, lists, other numbers, Object references) are skipped; engine objects
+    /// are not supported.
     /// </summary>
     public static class JsonUtility
     {
         const int MaxDepth = 10;
         static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
-        static readonly Assembly engineAssembly = typeof(Object).Assembly;
 
         public static string ToJson(object obj, bool prettyPrint)
         {
@@ -183,8 +158,7 @@ namespace UnityEngine
             {
                 return "";
             }
-            Type type = obj.GetType();
-            if (obj is Object && !(obj is MonoBehaviour) && !(obj is ScriptableObject))
+            if (obj is Object)
             {
                 throw new ArgumentException("JsonUtility.ToJson does not support engine types.");
             }
@@ -193,15 +167,7 @@ namespace UnityEngine
             {
                 w.Formatting = prettyPrint ? Formatting.Indented : Formatting.None;
                 w.Indentation = 4;
-                if (IsLeaf(type) || IsCollection(type))
-                {
-                    w.WriteStartObject();
-                    w.WriteEndObject();
-                }
-                else
-                {
-                    WriteObject(w, obj, type, 0);
-                }
+                WriteObject(w, obj, obj.GetType(), 0);
             }
             return sw.ToString();
         }
@@ -212,7 +178,7 @@ namespace UnityEngine
             {
                 throw new ArgumentNullException(nameof(objectToOverwrite));
             }
-            if (objectToOverwrite is Object && !(objectToOverwrite is MonoBehaviour) && !(objectToOverwrite is ScriptableObject))
+            if (objectToOverwrite is Object)
             {
                 throw new ArgumentException("Engine types cannot be overwritten from JSON outside of the Editor.");
             }
@@ -250,91 +216,44 @@ namespace UnityEngine
 
         static bool IsLeaf(Type t)
         {
-            return t.IsPrimitive || t.IsEnum || t == typeof(string);
-        }
-
-        static bool IsCollection(Type t)
-        {
-            return t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>));
-        }
-
-        static Type ElementType(Type t)
-        {
-            return t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
+            return t == typeof(int) || t == typeof(byte) || t == typeof(float) || t == typeof(bool) || t == typeof(string) || t.IsEnum;
         }
 
         static bool IsSupported(Type t)
         {
-            if (t.IsPrimitive)
-            {
-                return t != typeof(IntPtr) && t != typeof(UIntPtr);
-            }
-            if (t.IsEnum || t == typeof(string))
+            if (IsLeaf(t))
             {
                 return true;
             }
             if (t.IsArray)
             {
-                return t.GetArrayRank() == 1 && !IsCollection(t.GetElementType()) && IsSupported(t.GetElementType());
-            }
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
-            {
-                Type e = t.GetGenericArguments()[0];
-                return !IsCollection(e) && IsSupported(e);
+                return t.GetArrayRank() == 1 && !t.GetElementType().IsArray && IsSupported(t.GetElementType());
             }
             return IsComposite(t);
         }
 
-        /// <summary>A type written as a JSON object: [Serializable] class/struct or an engine value struct.</summary>
+        /// <summary>A type written as a JSON object: a [Serializable] class or struct.</summary>
         static bool IsComposite(Type t)
         {
-            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsArray || t.IsPointer || t.IsGenericType
-                || t.IsInterface || t.IsAbstract || typeof(Delegate).IsAssignableFrom(t) || typeof(Object).IsAssignableFrom(t))
-            {
-                return false;
-            }
-            if (t.Assembly == engineAssembly)
-            {
-                return t.IsValueType;
-            }
-            if (t.Assembly == typeof(object).Assembly)
+            if (t.IsPrimitive || t.IsEnum || t.IsArray || t.IsGenericType || t.IsAbstract || typeof(Delegate).IsAssignableFrom(t)
+                || typeof(Object).IsAssignableFrom(t) || t.Assembly == typeof(object).Assembly)
             {
                 return false;
             }
             return t.IsDefined(typeof(SerializableAttribute), false);
         }
 
-        internal static FieldInfo[] Fields(Type type)
+        static FieldInfo[] Fields(Type type)
         {
             if (fieldCache.TryGetValue(type, out var cached))
             {
                 return cached;
             }
-            var chain = new List<Type>();
-            for (var t = type; t != null && t != typeof(object) && t != typeof(ValueType) && t != typeof(Object)
-                 && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour)
-                 && t != typeof(ScriptableObject); t = t.BaseType)
-            {
-                chain.Insert(0, t);
-            }
             var list = new List<FieldInfo>();
-            foreach (var t in chain)
+            foreach (var f in FieldRule.Serialized(type, false))
             {
-                bool engineStruct = t.Assembly == engineAssembly && t.IsValueType;
-                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (IsSupported(f.FieldType))
                 {
-                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || f.IsLiteral)
-                    {
-                        continue;
-                    }
-                    if (!engineStruct && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)
-                    {
-                        continue;
-                    }
-                    if (!IsSupported(f.FieldType))
-                    {
-                        continue;
-                    }
                     list.Add(f);
                 }
             }
@@ -343,25 +262,9 @@ namespace UnityEngine
             return arr;
         }
 
-        /// <summary>JSON name of a field (an auto-property's backing field goes by the property's name).</summary>
-        static string JsonName(FieldInfo f)
-        {
-            string n = f.Name;
-            if (n.StartsWith("<", StringComparison.Ordinal))
-            {
-                int end = n.IndexOf('>');
-                return end > 1 ? n.Substring(1, end - 1) : n;
-            }
-            return n;
-        }
-
         static object NewInstance(Type t)
         {
-            if (t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-            {
-                return Activator.CreateInstance(t, true);
-            }
-            return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+            return Activator.CreateInstance(t, true);
         }
 
         // ---- writing ----
@@ -372,11 +275,11 @@ namespace UnityEngine
             foreach (var f in Fields(type))
             {
                 Type ft = f.FieldType;
-                if (depth >= MaxDepth && (IsComposite(ft) || IsCollection(ft) && IsComposite(ElementType(ft))))
+                if (depth >= MaxDepth && (IsComposite(ft) || ft.IsArray && IsComposite(ft.GetElementType())))
                 {
                     continue;
                 }
-                w.WritePropertyName(JsonName(f));
+                w.WritePropertyName(f.Name);
                 WriteValue(w, f.GetValue(obj), f.FieldType, depth + 1);
             }
             w.WriteEndObject();
@@ -388,10 +291,6 @@ namespace UnityEngine
             {
                 w.WriteValue((string)value ?? "");
             }
-            else if (type.IsEnum)
-            {
-                w.WriteValue(Convert.ToInt64(value, CultureInfo.InvariantCulture));
-            }
             else if (type == typeof(bool))
             {
                 w.WriteValue((bool)value);
@@ -400,29 +299,18 @@ namespace UnityEngine
             {
                 w.WriteValue((float)value);
             }
-            else if (type == typeof(double))
+            else if (IsLeaf(type))
             {
-                w.WriteValue((double)value);
-            }
-            else if (type == typeof(ulong))
-            {
-                w.WriteValue((ulong)value);
-            }
-            else if (type == typeof(char))
-            {
-                w.WriteValue((int)(char)value);
-            }
-            else if (type.IsPrimitive)
-            {
+                // int, byte and enums
                 w.WriteValue(Convert.ToInt64(value, CultureInfo.InvariantCulture));
             }
-            else if (IsCollection(type))
+            else if (type.IsArray)
             {
-                Type et = ElementType(type);
+                Type et = type.GetElementType();
                 w.WriteStartArray();
                 if (value != null)
                 {
-                    foreach (object item in (IEnumerable)value)
+                    foreach (object item in (Array)value)
                     {
                         WriteValue(w, item, et, depth);
                     }
@@ -441,7 +329,7 @@ namespace UnityEngine
         {
             foreach (var f in Fields(type))
             {
-                if (jo.TryGetValue(JsonName(f), out JToken token)
+                if (jo.TryGetValue(f.Name, out JToken token)
                     && TryRead(token, f.FieldType, f.GetValue(target), out object value))
                 {
                     f.SetValue(target, value);
@@ -461,40 +349,23 @@ namespace UnityEngine
             {
                 return TryReadLeaf(token, type, out value);
             }
-            if (IsCollection(type))
+            if (type.IsArray)
             {
                 if (!(token is JArray ja))
                 {
                     return false;
                 }
-                Type et = ElementType(type);
-                var items = new List<object>();
-                foreach (var item in ja)
+                Type et = type.GetElementType();
+                Array arr = Array.CreateInstance(et, ja.Count);
+                for (int i = 0; i < ja.Count; i++)
                 {
-                    if (!TryRead(item, et, null, out object v))
+                    if (!TryRead(ja[i], et, null, out object v))
                     {
-                        v = IsComposite(et) ? NewInstance(et) : (et.IsValueType ? Activator.CreateInstance(et) : (et == typeof(string) ? "" : null));
+                        v = et == typeof(string) ? "" : NewInstance(et);
                     }
-                    items.Add(v);
+                    arr.SetValue(v, i);
                 }
-                if (type.IsArray)
-                {
-                    Array arr = Array.CreateInstance(et, items.Count);
-                    for (int i = 0; i < items.Count; i++)
-                    {
-                        arr.SetValue(items[i], i);
-                    }
-                    value = arr;
-                }
-                else
-                {
-                    var list = (IList)Activator.CreateInstance(type);
-                    foreach (var v in items)
-                    {
-                        list.Add(v);
-                    }
-                    value = list;
-                }
+                value = arr;
                 return true;
             }
             if (!(token is JObject jo))
@@ -520,38 +391,24 @@ namespace UnityEngine
             {
                 if (type == typeof(string))
                 {
-                    if (jv.Type == JTokenType.Object || jv.Type == JTokenType.Array)
+                    if (jv.Type != JTokenType.String)
                     {
                         return false;
                     }
-                    value = jv.Type == JTokenType.String ? (string)jv.Value : Convert.ToString(jv.Value, CultureInfo.InvariantCulture);
+                    value = (string)jv.Value;
                     return true;
                 }
                 if (type == typeof(bool))
                 {
-                    if (jv.Type == JTokenType.Boolean)
+                    if (jv.Type != JTokenType.Boolean)
                     {
-                        value = (bool)jv.Value;
-                        return true;
+                        return false;
                     }
-                    if (jv.Type == JTokenType.Integer)
-                    {
-                        value = Convert.ToInt64(jv.Value, CultureInfo.InvariantCulture) != 0;
-                        return true;
-                    }
-                    return false;
+                    value = (bool)jv.Value;
+                    return true;
                 }
                 if (type.IsEnum)
                 {
-                    if (jv.Type == JTokenType.String)
-                    {
-                        if (Enum.TryParse(type, (string)jv.Value, false, out object e))
-                        {
-                            value = e;
-                            return true;
-                        }
-                        return false;
-                    }
                     if (jv.Type != JTokenType.Integer)
                     {
                         return false;
@@ -563,23 +420,18 @@ namespace UnityEngine
                 {
                     return false;
                 }
-                if (type == typeof(float) || type == typeof(double) || type == typeof(decimal))
+                if (type == typeof(float))
                 {
-                    value = Convert.ChangeType(jv.Value, type, CultureInfo.InvariantCulture);
+                    value = Convert.ToSingle(jv.Value, CultureInfo.InvariantCulture);
                     return true;
                 }
-                // Integer fields: whole numbers only (1.0 is fine, 1.5 is left alone).
+                // int and byte: whole numbers only (1.0 is fine, 1.5 is left alone).
                 double d = Convert.ToDouble(jv.Value, CultureInfo.InvariantCulture);
                 if (jv.Type == JTokenType.Float && Math.Floor(d) != d)
                 {
                     return false;
                 }
                 object whole = jv.Type == JTokenType.Integer ? jv.Value : (object)(long)d;
-                if (type == typeof(char))
-                {
-                    value = (char)Convert.ToUInt16(whole, CultureInfo.InvariantCulture);
-                    return true;
-                }
                 value = Convert.ChangeType(whole, type, CultureInfo.InvariantCulture);
                 return true;
             }
@@ -649,10 +501,6 @@ namespace UnityEngine
     {
         string m_Text = "";
 
-        TextAsset()
-        {
-        }
-
         public TextAsset(string text)
         {
             m_Text = text ?? "";
@@ -676,16 +524,12 @@ namespace UnityEngine
     public enum FilterMode
     {
         Point = 0,
-        Bilinear = 1,
-        Trilinear = 2,
     }
 
     public class Texture : Object
     {
         internal int m_Width;
         internal int m_Height;
-        FilterMode m_FilterMode = FilterMode.Bilinear;
-        int m_AnisoLevel = 1;
 
         internal Texture()
         {
@@ -701,27 +545,15 @@ namespace UnityEngine
             get { return m_Height; }
         }
 
-        public FilterMode filterMode
-        {
-            get { return m_FilterMode; }
-            set { m_FilterMode = value; }
-        }
+        public FilterMode filterMode { internal get; set; }
 
-        public int anisoLevel
-        {
-            get { return m_AnisoLevel; }
-            set { m_AnisoLevel = value; }
-        }
+        public int anisoLevel { internal get; set; }
     }
 
     /// <summary>RGBA32 pixels in Unity's order: row 0 is the bottom row.</summary>
     public sealed class Texture2D : Texture
     {
         internal Color32[] pixels = new Color32[0];
-
-        Texture2D()
-        {
-        }
 
         public Texture2D(int width, int height)
         {

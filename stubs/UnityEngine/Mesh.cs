@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Mesh and MeshFilter: keeps vertices, triangles, UVs, normals and
-// bounds (used by MeshCollider and the NavMesh build); nothing is drawn.
+// Stand-in for UnityEngine.Mesh and MeshFilter: keeps vertices, triangles and bounds (used by
+// MeshCollider and the NavMesh build); nothing is drawn, so SetUVs and SetNormals keep nothing.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,8 +8,6 @@ namespace UnityEngine
     {
         internal Vector3[] verts = new Vector3[0];
         internal int[] tris = new int[0];
-        internal Vector2[] uvs = new Vector2[0];
-        internal Vector3[] normals = new Vector3[0];
         internal Bounds bounds;
 
         public Vector3[] vertices
@@ -24,18 +22,12 @@ namespace UnityEngine
             set { tris = (int[])value.Clone(); }
         }
 
-        public Vector2[] uv
-        {
-            get { return (Vector2[])uvs.Clone(); }
-            set { uvs = (Vector2[])value.Clone(); }
-        }
+        public Vector2[] uv { internal get; set; }
 
         public void Clear()
         {
             verts = new Vector3[0];
             tris = new int[0];
-            uvs = new Vector2[0];
-            normals = new Vector3[0];
             bounds = new Bounds();
         }
 
@@ -67,12 +59,10 @@ namespace UnityEngine
 
         public void SetUVs(int channel, List<Vector2> inUVs)
         {
-            uvs = inUVs.ToArray();
         }
 
         public void SetNormals(List<Vector3> inNormals)
         {
-            normals = inNormals.ToArray();
         }
     }
 

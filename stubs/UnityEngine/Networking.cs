@@ -85,10 +85,7 @@ namespace UnityEngine.Networking
             m_DownloadHandler.data = null;
         }
 
-        /// <summary>
-        /// The file path of a file:// URL ("file:///abs/path", "file:///C:/dir", "file://C:/dir"), or
-        /// null for any other scheme.
-        /// </summary>
+        /// <summary>The file path of a file:// URL ("file:///abs/path"), or null for any other scheme.</summary>
         internal static string LocalPath(string url)
         {
             const string scheme = "file://";
@@ -96,25 +93,7 @@ namespace UnityEngine.Networking
             {
                 return null;
             }
-            string path = url.Substring(scheme.Length);
-            if (path.StartsWith("localhost/", StringComparison.OrdinalIgnoreCase))
-            {
-                path = path.Substring("localhost".Length);
-            }
-            // "/C:/dir" (drive letter after the third slash) is a Windows path.
-            if (path.Length >= 3 && path[0] == '/' && char.IsLetter(path[1]) && path[2] == ':')
-            {
-                path = path.Substring(1);
-            }
-            if (!File.Exists(path) && path.Contains("%"))
-            {
-                string unescaped = Uri.UnescapeDataString(path);
-                if (File.Exists(unescaped))
-                {
-                    path = unescaped;
-                }
-            }
-            return path;
+            return url.Substring(scheme.Length);
         }
     }
 

@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.Object and ScriptableObject: names, fake-null, Instantiate (whole
-// hierarchy clone with Unity's field rules), Destroy, DontDestroyOnLoad, FindObjectsOfType.
+// Stand-in for UnityEngine.Object and ScriptableObject: names, fake-null, Instantiate (of a
+// GameObject or component: whole hierarchy clone with Unity's field rules), Destroy,
+// DontDestroyOnLoad, FindObjectsOfType.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -161,7 +162,7 @@ namespace UnityEngine
             GameObject srcGo = original as GameObject ?? (original as Component)?.gameObject;
             if (srcGo == null)
             {
-                return CloneAsset(original);
+                throw new NotSupportedException("The stand-in instantiates GameObjects and components only.");
             }
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             GameObject copy;
@@ -184,16 +185,6 @@ namespace UnityEngine
                 }
             }
             return (Object)map[original];
-        }
-
-        static Object CloneAsset(Object original)
-        {
-            var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-            var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-            map[original] = copy;
-            CopyFields(original, copy, map);
-            copy.name = original.name + "(Clone)";
-            return copy;
         }
 
         static GameObject CopyHierarchy(GameObject src, Transform parent, Dictionary<object, object> map)
@@ -243,24 +234,11 @@ namespace UnityEngine
                 return cached;
             }
             var list = new List<FieldInfo>();
-            for (var t = type; t != null && t != typeof(Object) && t != typeof(Component)
-                 && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+            // Unlike JsonUtility: every field of the engine's own types, and Object references too.
+            foreach (var f in FieldRule.Serialized(type, true))
             {
-                bool engine = IsEngineType(t);
-                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (IsEngineType(f.DeclaringType) || IsSerializableType(f.FieldType))
                 {
-                    if (f.IsNotSerialized || f.IsInitOnly)
-                    {
-                        continue;
-                    }
-                    if (!engine && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)
-                    {
-                        continue;
-                    }
-                    if (!engine && !IsSerializableType(f.FieldType))
-                    {
-                        continue;
-                    }
                     list.Add(f);
                 }
             }
@@ -269,7 +247,7 @@ namespace UnityEngine
             return arr;
         }
 
-        internal static bool IsSerializableType(Type t)
+        static bool IsSerializableType(Type t)
         {
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t))
             {
@@ -295,7 +273,7 @@ namespace UnityEngine
             {
                 return true;
             }
-            return t.IsSerializable || IsEngineType(t);
+            return t.IsDefined(typeof(SerializableAttribute), false) || IsEngineType(t);
         }
 
         static void CopyFields(object src, object dst, Dictionary<object, object> map)
@@ -353,6 +331,42 @@ namespace UnityEngine
             map[value] = clone;
             CopyFields(value, clone, map);
             return clone;
+        }
+    }
+
+    /// <summary>
+    /// Unity's field rule, shared by Instantiate (Cloner) and JsonUtility: the instance fields of a
+    /// type and of its bases up to the engine's base classes, base class fields first, that are not
+    /// [NonSerialized] or readonly and are public or [SerializeField]. With engineFields, the fields of
+    /// the engine's own types count whatever their access.
+    /// </summary>
+    static class FieldRule
+    {
+        internal static List<FieldInfo> Serialized(Type type, bool engineFields)
+        {
+            var chain = new List<Type>();
+            for (var t = type; t != null && t != typeof(Object) && t != typeof(Component)
+                 && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+            {
+                chain.Insert(0, t);
+            }
+            var list = new List<FieldInfo>();
+            foreach (var t in chain)
+            {
+                bool anyAccess = engineFields && t.Assembly == typeof(Object).Assembly;
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly)
+                    {
+                        continue;
+                    }
+                    if (anyAccess || f.IsPublic || f.IsDefined(typeof(SerializeField), false))
+                    {
+                        list.Add(f);
+                    }
+                }
+            }
+            return list;
         }
     }
 }

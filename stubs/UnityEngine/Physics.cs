@@ -26,9 +26,7 @@ namespace UnityEngine
     {
         internal string kind;      // "Force", "ForceAtPosition" or "Torque"
         internal Vector3 force;
-        internal Vector3 position;
         internal ForceMode mode;   // (ForceMode)0 = ForceMode.Force
-        internal float time;
     }
 
     public class Rigidbody : Component
@@ -70,27 +68,27 @@ namespace UnityEngine
 
         public void AddForce(Vector3 force)
         {
-            Record("Force", force, transform.position, (ForceMode)0);
+            Record("Force", force, (ForceMode)0);
         }
 
         public void AddForceAtPosition(Vector3 force, Vector3 position)
         {
-            Record("ForceAtPosition", force, position, (ForceMode)0);
+            Record("ForceAtPosition", force, (ForceMode)0);
         }
 
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode)
         {
-            Record("ForceAtPosition", force, position, mode);
+            Record("ForceAtPosition", force, mode);
         }
 
         public void AddTorque(Vector3 torque)
         {
-            Record("Torque", torque, transform.position, (ForceMode)0);
+            Record("Torque", torque, (ForceMode)0);
         }
 
-        void Record(string kind, Vector3 force, Vector3 pos, ForceMode mode)
+        void Record(string kind, Vector3 force, ForceMode mode)
         {
-            forces.Add(new AppliedForce { kind = kind, force = force, position = pos, mode = mode, time = Time.time });
+            forces.Add(new AppliedForce { kind = kind, force = force, mode = mode });
         }
     }
 
@@ -129,12 +127,6 @@ namespace UnityEngine
                 }
                 return null;
             }
-        }
-
-        /// <summary>World-space axis-aligned bounds of the collider's shape (empty when it has none).</summary>
-        internal Bounds bounds
-        {
-            get { return GetShape(out var s) ? s.aabb : new Bounds(transform.position, Vector3.zero); }
         }
 
         /// <summary>True when the collider takes part in physics: enabled, on an active object, not destroyed.</summary>
@@ -273,33 +265,24 @@ namespace UnityEngine
     {
         internal Collision(Collider other)
         {
-            collider = other;
-            rigidbody = other.attachedRigidbody;
+            var rigidbody = other.attachedRigidbody;
             gameObject = rigidbody != null ? rigidbody.gameObject : other.gameObject;
-            transform = gameObject.transform;
         }
 
         /// <summary>The other side: its Rigidbody's object when it has one, else its collider's object.</summary>
         public GameObject gameObject { get; }
-        internal Collider collider { get; }
-        internal Rigidbody rigidbody { get; }
-        internal Transform transform { get; }
     }
 
     public struct RaycastHit
     {
-        internal RaycastHit(Collider collider, Vector3 point, float distance)
+        internal RaycastHit(Collider collider, float distance)
         {
             this.collider = collider;
-            this.point = point;
             this.distance = distance;
         }
 
         public Collider collider { get; }
-        internal Vector3 point { get; }
         internal float distance { get; }
-        internal Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
-        internal Transform transform => collider != null ? collider.transform : null;
     }
 
     public struct LayerMask
@@ -394,7 +377,7 @@ namespace UnityEngine
                 }
                 if (shape.Raycast(ray.origin, dir, maxDistance, out float t))
                 {
-                    hits.Add(new RaycastHit(c, ray.origin + dir * t, t));
+                    hits.Add(new RaycastHit(c, t));
                 }
             }
             hits.Sort((x, y) => x.distance != y.distance ? x.distance.CompareTo(y.distance) : x.collider.id.CompareTo(y.collider.id));

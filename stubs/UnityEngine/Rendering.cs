@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine's rendering side (Camera, Canvas, Material, Renderer, MeshRenderer,
-// Animator, ParticleSystem, AnimationCurve, Gizmos, GL, Sprite): keeps the values the scripts set,
-// projects points with a real camera model, and draws nothing.
+// Animator, ParticleSystem, AnimationCurve, Gizmos, GL, Sprite): keeps the values the scripts set
+// that are read back, projects points with a real camera model, and draws nothing.
 using System;
 using System.Collections.Generic;
 using UnityEngine.StandIn;
@@ -17,8 +17,6 @@ namespace UnityEngine
         /// <summary>Half the view height in world units (orthographic cameras).</summary>
         internal float orthographicSize = 5f;
         internal float nearClipPlane = 0.3f;
-        internal float farClipPlane = 1000f;
-        internal float depth;
 
         /// <summary>The first enabled camera on an active GameObject tagged "MainCamera".</summary>
         public static Camera main
@@ -107,9 +105,7 @@ namespace UnityEngine
     public class Material : Object
     {
         Color mainColor = Color.white;
-        internal Dictionary<string, Color> colors = new Dictionary<string, Color>();
         internal Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
-        [NonSerialized] internal int setPassCount;
 
         internal Material()
         {
@@ -123,7 +119,6 @@ namespace UnityEngine
             }
             name = source.name;
             mainColor = source.mainColor;
-            colors = new Dictionary<string, Color>(source.colors);
             textures = new Dictionary<string, Texture>(source.textures);
         }
 
@@ -136,37 +131,21 @@ namespace UnityEngine
 
         public bool SetPass(int pass)
         {
-            setPassCount++;
             return true;
         }
 
+        /// <summary>Only the main colour ("_Color") is kept.</summary>
         public void SetColor(string name, Color value)
         {
             if (name == "_Color")
             {
                 mainColor = value;
-                return;
             }
-            colors[name] = value;
         }
 
         public void SetTexture(string name, Texture value)
         {
             textures[name] = value;
-        }
-
-        internal Color GetColor(string name)
-        {
-            if (name == "_Color")
-            {
-                return mainColor;
-            }
-            return colors.TryGetValue(name, out var c) ? c : new Color(0f, 0f, 0f, 0f);
-        }
-
-        internal Texture GetTexture(string name)
-        {
-            return textures.TryGetValue(name, out var t) ? t : null;
         }
     }
 
@@ -228,7 +207,6 @@ namespace UnityEngine
         float _speed = 1f;
         [NonSerialized] internal Dictionary<string, bool> bools = new Dictionary<string, bool>();
         [NonSerialized] internal Dictionary<string, float> floats = new Dictionary<string, float>();
-        [NonSerialized] internal Dictionary<string, int> ints = new Dictionary<string, int>();
         /// <summary>Every SetTrigger call, in order.</summary>
         [NonSerialized] internal List<string> triggers = new List<string>();
         /// <summary>The state named by the last Play call.</summary>
@@ -252,7 +230,6 @@ namespace UnityEngine
 
         public void SetInteger(string name, int value)
         {
-            ints[name] = value;
         }
 
         public void SetTrigger(string name)
@@ -274,52 +251,29 @@ namespace UnityEngine
         {
             return floats.TryGetValue(name, out var v) ? v : 0f;
         }
-
-        internal int GetInteger(string name)
-        {
-            return ints.TryGetValue(name, out var v) ? v : 0;
-        }
     }
 
     public sealed class ParticleSystem : Component
     {
-        /// <summary>The rate last written through emission.rateOverTime.</summary>
-        internal float emissionRate;
-
         public EmissionModule emission
         {
-            get { return new EmissionModule(this); }
+            get { return new EmissionModule(); }
         }
 
         public struct MinMaxCurve
         {
-            internal float constant;
-
-            internal MinMaxCurve(float constant)
-            {
-                this.constant = constant;
-            }
-
             public static implicit operator MinMaxCurve(float constant)
             {
-                return new MinMaxCurve(constant);
+                return new MinMaxCurve();
             }
         }
 
-        /// <summary>A view of its system's emission settings: writes go through to the system.</summary>
+        /// <summary>A view of its system's emission settings; nothing is emitted, so the rate is not kept.</summary>
         public struct EmissionModule
         {
-            internal ParticleSystem system;
-
-            internal EmissionModule(ParticleSystem system)
-            {
-                this.system = system;
-            }
-
             public MinMaxCurve rateOverTime
             {
-                get { return new MinMaxCurve(system.emissionRate); }
-                set { system.emissionRate = value.constant; }
+                set { }
             }
         }
     }
@@ -384,19 +338,14 @@ namespace UnityEngine
 
     public static class Gizmos
     {
-        internal static int lineCount;
-        internal static int sphereCount;
-
         public static Color color { internal get; set; } = Color.white;
 
         public static void DrawLine(Vector3 from, Vector3 to)
         {
-            lineCount++;
         }
 
         public static void DrawSphere(Vector3 center, float radius)
         {
-            sphereCount++;
         }
     }
 
@@ -406,40 +355,23 @@ namespace UnityEngine
 
         /// <summary>Vertices given since the last Begin.</summary>
         internal static readonly List<Vector3> vertices = new List<Vector3>();
-        internal static int beginCount;
-        internal static int endCount;
-        internal static int mode;
-        internal static UnityEngine.Color currentColor = UnityEngine.Color.white;
 
         public static void Begin(int mode)
         {
-            GL.mode = mode;
-            beginCount++;
             vertices.Clear();
         }
 
         public static void End()
         {
-            endCount++;
         }
 
         public static void Color(Color c)
         {
-            currentColor = c;
         }
 
         public static void Vertex(Vector3 v)
         {
             vertices.Add(v);
-        }
-
-        internal static void Reset()
-        {
-            vertices.Clear();
-            beginCount = 0;
-            endCount = 0;
-            mode = 0;
-            currentColor = UnityEngine.Color.white;
         }
     }
 

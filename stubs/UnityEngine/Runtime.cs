@@ -155,11 +155,9 @@ namespace UnityEngine
 
     public enum TouchPhase
     {
-        Began,
-        Moved,
-        Stationary,
-        Ended,
-        Canceled
+        Began = 0,
+        Moved = 1,
+        Ended = 3
     }
 
     public struct Touch
@@ -186,7 +184,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
         Escape = 27,
         Alpha1 = 49,
         Alpha2 = 50,

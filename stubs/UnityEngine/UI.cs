@@ -39,13 +39,7 @@ namespace UnityEngine.UI
 
     public class RawImage : Graphic
     {
-        Texture m_Texture;
-
-        public Texture texture
-        {
-            get { return m_Texture; }
-            set { m_Texture = value; }
-        }
+        public Texture texture { internal get; set; }
     }
 
     public class Selectable : MonoBehaviour
