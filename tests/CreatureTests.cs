@@ -1,5 +1,4 @@
 using System.IO;
-using System.Linq;
 using HeadlessPlayer;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -11,17 +10,6 @@ using Xunit;
 /// </summary>
 public class CreatureTests : GameTest
 {
-    /// <summary>The world point of a map pixel (0.8/6 units a pixel).</summary>
-    static Vector3 Px(float x, float y)
-    {
-        return new Vector3(x * 0.8f / 6, 0, y * 0.8f / 6);
-    }
-
-    static T Trap<T>(int i = 0) where T : Component
-    {
-        return G.level.traps.OfType<T>().ElementAt(i);
-    }
-
     /// <summary>The round is lost: the fail fade runs, the level restarts and takes input again.</summary>
     static void AssertLost(int retryCount)
     {
@@ -96,16 +84,10 @@ public class CreatureTests : GameTest
     public void HunterFacingABeastSpearsItAndLives()
     {
         // Level 13 from the data folder, with the hunter turned east, towards the beast's islet.
-        string bundled = Path.Combine(GameHost.DataPath, "Resources", "LevelData");
-        string data = Path.Combine(prefsDir, "Game", "Data");
-        string levels = Path.Combine(data, "Resources", "LevelData");
-        Directory.CreateDirectory(levels);
-        Directory.CreateDirectory(Path.Combine(prefsDir, "Game", "Thumb"));
-        File.Copy(Path.Combine(bundled, "Level13.png"), Path.Combine(levels, "Level13.png"));
-        File.WriteAllText(Path.Combine(levels, "Level13.txt"),
-            File.ReadAllText(Path.Combine(bundled, "Level13.txt")).Replace("\"rotation\":270", "\"rotation\":90"));
-        G.useDiskLevelData = true;
-        Settings.dataPath = data;
+        UseDiskLevels();
+        File.Copy(Path.Combine(BundledLevels, "Level13.png"), Path.Combine(DiskLevels, "Level13.png"));
+        File.WriteAllText(Path.Combine(DiskLevels, "Level13.txt"),
+            File.ReadAllText(Path.Combine(BundledLevels, "Level13.txt")).Replace("\"rotation\":270", "\"rotation\":90"));
         Boot(13);
         GameHost.TapCover();
         var hunter = Trap<Hunter>();

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using HeadlessPlayer;
+using UnityEngine;
+using UnityEngine.StandIn;
 
 /// <summary>
 /// Starts each test from a fresh stand-in and fresh game statics, with PlayerPrefs in a new
@@ -13,6 +16,38 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         GameHost.Setup(prefsDir);
+    }
+
+    /// <summary>The world point of a map pixel (0.8/6 units a pixel).</summary>
+    protected static Vector3 Px(float x, float y)
+    {
+        return new Vector3(x / 6f * 0.8f, 0, y / 6f * 0.8f);
+    }
+
+    /// <summary>The i-th trap of the type in the shown level.</summary>
+    protected static T Trap<T>(int i = 0) where T : Component
+    {
+        return G.level.traps.OfType<T>().ElementAt(i);
+    }
+
+    /// <summary>A value the game saved through MyPlayerPrefs (-1 when none).</summary>
+    protected static int Saved(string key) => PlayerPrefs.GetInt(key + "00", -1);
+
+    /// <summary>The bundled level files (src/Resources/LevelData).</summary>
+    protected static string BundledLevels => Path.Combine(GameHost.DataPath, "Resources", "LevelData");
+
+    /// <summary>The data folder's level files and the thumbnails beside it, in the test's folder.</summary>
+    protected string DiskLevels => Path.Combine(prefsDir, "Game", "Data", "Resources", "LevelData");
+
+    protected string DiskThumbs => Path.Combine(prefsDir, "Game", "Thumb");
+
+    /// <summary>Makes DiskLevels and DiskThumbs and has the game read its levels from them (after GameHost.Setup).</summary>
+    protected void UseDiskLevels()
+    {
+        Directory.CreateDirectory(DiskLevels);
+        Directory.CreateDirectory(DiskThumbs);
+        G.useDiskLevelData = true;
+        Settings.dataPath = Path.Combine(prefsDir, "Game", "Data");
     }
 
     /// <summary>Boots with the given level saved as the current one.</summary>

@@ -11,17 +11,6 @@ using Xunit;
 /// </summary>
 public class HazardTests : GameTest
 {
-    /// <summary>The world point of a map pixel (0.8/6 units a pixel).</summary>
-    static Vector3 Px(float x, float y)
-    {
-        return new Vector3(x * 0.8f / 6, 0, y * 0.8f / 6);
-    }
-
-    static T Trap<T>() where T : Component
-    {
-        return G.level.traps.OfType<T>().First();
-    }
-
     static Rescuer R0 => G.level.rescuer0;
 
     /// <summary>One stroke from the leader straight to the sufferer.</summary>

@@ -11,8 +11,6 @@ using Xunit;
 // asserted in J12 (and J13 taps the free button after a purchase too).
 public class PageTests : GameTest
 {
-    static int Saved(string key) => PlayerPrefs.GetInt(key + "00", -1);
-
     static void Ad(string slot)
     {
         Sdk.SetAdReady(slot, true);
@@ -367,26 +365,18 @@ public class PageTests : GameTest
     [Fact]
     public void J2_DiskLevelsAreScannedAndLoadedFromTheDataFolder()
     {
-        string bundled = Path.Combine(GameHost.DataPath, "Resources", "LevelData");
-        string data = Path.Combine(prefsDir, "Game", "Data");
-        string levels = Path.Combine(data, "Resources", "LevelData");
-        string thumbs = Path.Combine(prefsDir, "Game", "Thumb");
-        Directory.CreateDirectory(levels);
-        Directory.CreateDirectory(thumbs);
-        // Level10 is level 3's wide map with level 4's text (tutor id 2); LevelX is no number.
-        foreach (var (from, to) in new[] { ("Level2", "Level2"), ("Level3", "Level3"), ("Level3", "Level10"), ("Level1", "LevelX") })
-        {
-            File.Copy(Path.Combine(bundled, from + ".png"), Path.Combine(levels, to + ".png"));
-        }
-        File.Copy(Path.Combine(bundled, "Level2.txt"), Path.Combine(levels, "Level2.txt"));
-        File.Copy(Path.Combine(bundled, "Level3.txt"), Path.Combine(levels, "Level3.txt"));
-        File.Copy(Path.Combine(bundled, "Level4.txt"), Path.Combine(levels, "Level10.txt"));
-        File.Copy(Path.Combine(bundled, "Level2.png"), Path.Combine(thumbs, "Thumb10.png"));
-
         Start(10, () =>
         {
-            G.useDiskLevelData = true;
-            Settings.dataPath = data;
+            UseDiskLevels();
+            // Level10 is level 3's wide map with level 4's text (tutor id 2); LevelX is no number.
+            foreach (var (from, to) in new[] { ("Level2", "Level2"), ("Level3", "Level3"), ("Level3", "Level10"), ("Level1", "LevelX") })
+            {
+                File.Copy(Path.Combine(BundledLevels, from + ".png"), Path.Combine(DiskLevels, to + ".png"));
+            }
+            File.Copy(Path.Combine(BundledLevels, "Level2.txt"), Path.Combine(DiskLevels, "Level2.txt"));
+            File.Copy(Path.Combine(BundledLevels, "Level3.txt"), Path.Combine(DiskLevels, "Level3.txt"));
+            File.Copy(Path.Combine(BundledLevels, "Level4.txt"), Path.Combine(DiskLevels, "Level10.txt"));
+            File.Copy(Path.Combine(BundledLevels, "Level2.png"), Path.Combine(DiskThumbs, "Thumb10.png"));
         });
         var lm = G.levelManager;
         Assert.Equal(new[] { 2, 3, 10 }, lm.levelIdxs);

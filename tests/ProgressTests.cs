@@ -9,10 +9,6 @@ using Xunit;
 // J5/J9 complete page, Next and the wallet, J6 cover and J45 its analytics, J7 retry).
 public class ProgressTests : GameTest
 {
-    static Vector3 Px(float x, float y) => new Vector3(x / 6f * 0.8f, 0, y / 6f * 0.8f);
-
-    static int Saved(string key) => PlayerPrefs.GetInt(key + "00", -1);
-
     static int[] Scenes() => Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).buildIndex).ToArray();
 
     [Fact]
