@@ -30,6 +30,8 @@ public class Beast : MonoBehaviour, IRestart {
     public GameObject croco;
 
     internal Vector3 originPos;
+    private Vector3 originModelScale;
+    private RigidbodyConstraints originConstraints;
     internal GameObject fightingSmoke;
 
     private Animator anim;
@@ -50,6 +52,8 @@ public class Beast : MonoBehaviour, IRestart {
         rigid = GetComponent<Rigidbody>();
         colls = GetComponentsInChildren<Collider>(true);
         originPos = transform.position;
+        originModelScale = model.transform.localScale;
+        originConstraints = rigid.constraints;
         anim = GetComponentInChildren<Animator>();
         agent = GetComponent<PathFinderAgent>();
         agent.onRequestTargets = OnRequestTargets;
@@ -138,12 +142,19 @@ public class Beast : MonoBehaviour, IRestart {
 
     /// <summary>
     /// Resetting lastPos together with the position stops RefreshAnim from seeing the jump as
-    /// movement on the first frame.
+    /// movement on the first frame. What a death changed (shrink, freed body, swirl triggers) is
+    /// undone too.
     /// </summary>
     public void Restart() {
+        StopAllCoroutines();
         lastPos = transform.position = originPos;
         state = State.idle;
         anim.SetBool("isDead", false);
+        model.transform.localScale = originModelScale;
+        rigid.constraints = originConstraints;
+        foreach (var coll in colls) {
+            coll.isTrigger = false;
+        }
         agent.Restart();
     }
 

@@ -172,9 +172,9 @@ public class FarmPaint : MonoBehaviour {
     for (int y = 0; y < gridYNum; y ++) {
       for(int x = 0; x < gridXNum; x ++) {
 
-        // Maps a cell to world space across the full grid width, e.g. cell 0 of 19 in 3 quads of
-        // 0.8 lands at 0.063.
-        Vector3 pos = new Vector3(x + 0.5f,0,y + 0.5f);
+        // Maps a grid point to world space across the full grid width, where FarmQuad puts it,
+        // e.g. point 6 of 19 in 3 quads of 0.8 lands at 0.8.
+        Vector3 pos = new Vector3(x,0,y);
         pos.x = pos.x / (gridXNum-1) * numX * scale;
         pos.z = pos.z / (gridYNum-1) * numY * scale;
 

@@ -91,7 +91,7 @@ public class FarmQuad : MonoBehaviour {
 		// 地块碰撞和 运动体寻路只允许在地板上
 		if (farm.farmIdx == 8) {
 			if (!navTag) {
-				gameObject.AddComponent<NavMeshSourceTag>();
+				navTag = gameObject.AddComponent<NavMeshSourceTag>();
 			}
 			if (!meshCollider) {
 				meshCollider = gameObject.AddComponent<MeshCollider>();
@@ -502,10 +502,8 @@ public class FarmQuad : MonoBehaviour {
 				meshRenderer.enabled = true;
 				if (boxCollider) {
 					boxCollider.enabled = true;
-					// The box is a fixed 0.8 wide and ignores quadScale, so it only matches the
-					// full mesh when quadScale is 0.8.
-					boxCollider.center = new Vector3(0.8f / 2, -cliffHeight / 2, 0.8f / 2);
-					boxCollider.size = new Vector3(0.8f, cliffHeight, 0.8f);
+					boxCollider.center = new Vector3(quadScale / 2, -cliffHeight / 2, quadScale / 2);
+					boxCollider.size = new Vector3(quadScale, cliffHeight, quadScale);
 
 				}
 				if (meshCollider) {

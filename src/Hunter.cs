@@ -100,9 +100,12 @@ public class Hunter : MonoBehaviour, IRestart
         this.spear.Restart();
         this.targetObj = null;
         this.state = State.idle;
+        this.rotateTick = 0;
+        this.attackRange.gameObject.SetActive(true);
 
         anim.SetBool("isShoot", false);
         anim.SetBool("isDead", false);
+        anim.SetBool("isRotate", false);
         // Frozen so the hunter stays put until Dead releases the constraints for the knock-down
         // impulse.
         rigid.constraints = RigidbodyConstraints.FreezeAll;
@@ -415,6 +418,7 @@ public class Hunter : MonoBehaviour, IRestart
         this.state = State.dead;
 
         StopAllCoroutines();
+        anim.SetBool("isRotate", false);
 
         //受击倒地
         rigid.constraints = RigidbodyConstraints.None;

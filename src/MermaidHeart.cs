@@ -61,4 +61,9 @@ public class MermaidHeart : MonoBehaviour
         heart.transform.DOScale(0, 0.2f);
         Destroy(gameObject, 0.2f);
     }
+
+    private void OnDestroy()
+    {
+        Destroy(mat);
+    }
 }

@@ -24,6 +24,7 @@ public class Monkey : MonoBehaviour, IRestart
 
     float jumpTick;
     bool isJump;
+    Vector3 monkeyOriginPos;
 
     public int pattern;
 
@@ -35,6 +36,7 @@ public class Monkey : MonoBehaviour, IRestart
     {
         banana.SetActive(false);
         anim = monkey.GetComponent<Animator>();
+        monkeyOriginPos = monkey.transform.localPosition;
     }
 
     public float areaRadius = 2;
@@ -46,6 +48,9 @@ public class Monkey : MonoBehaviour, IRestart
 
     public void Restart()
     {
+        // A pounce or hug still running stops, and the monkey goes back up to its perch.
+        StopAllCoroutines();
+        monkey.transform.localPosition = monkeyOriginPos;
         state = State.idle;
 
         stone.Restart();

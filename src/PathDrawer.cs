@@ -57,7 +57,7 @@ public class PathDrawer : MonoBehaviour
                 dis -= len; // 末端点还没到，继续往前移动
             }
             else {
-                return Vector3.MoveTowards(posList[i-1], posList[i], dis);
+                return Vector3.MoveTowards(posList[i-1], posList[i], Mathf.Max(dis, 0));
             }
         }
 

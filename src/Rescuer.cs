@@ -462,8 +462,7 @@ public class Rescuer : MonoBehaviour
                 // SteamHole cannot be skipped here.
                 if (hole)
                     hole.Explode();
-                // Steam loses the level without calling Dead, so isDead stays false and the arms
-                // keep tracking the handles.
+                // GameLose calls Dead on both rescuers, which frees them for the blast below.
                 G.level.GameLose(true);
                 AddDeadForce(Vector3.up * 500, hole.transform.position, 3);
             }

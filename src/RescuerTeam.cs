@@ -52,6 +52,7 @@ public class RescuerTeam : MonoBehaviour
     {
         reachGoalIdx = int.MaxValue;
         isCharmed = false;
+        mermaid = null;
         rescuer0.Restart();
         rescuer1.Restart();
         // Stops a pending pick-up delay or charm sequence so it cannot fire into the restarted

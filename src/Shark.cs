@@ -47,8 +47,12 @@ public class Shark : MonoBehaviour, IRestart
     
     public void Restart()
     {
+        // Stops a lunge still running and puts the shark back where it started.
+        StopAllCoroutines();
+        transform.position = originPos;
         targetObj = null;
         isDanger = false;
+        attackRange.gameObject.SetActive(true);
         attackRange.SetRange(30, radius);
         RefreshMove();
     }
@@ -182,7 +186,7 @@ public class Shark : MonoBehaviour, IRestart
             transform.LookAt(GetJumpPos(f + 0.02f));
             yield return null;
         }
-        // The attack range is hidden after one lunge and is not shown again in this class.
+        // The attack range is hidden after one lunge until Restart shows it again.
         attackRange.gameObject.SetActive(false);
     }
 

@@ -65,6 +65,8 @@ public class Spear : MonoBehaviour
         isDanger = false;
         isFlying = false;
         isDead = false;
+        // A pending shrink from an earlier hit must not reach the restarted spear.
+        StopAllCoroutines();
     }
     
     void Update()

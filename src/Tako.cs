@@ -69,14 +69,13 @@ public class Tako : MonoBehaviour
 
     void Update()
     {
-        if (doLookAtRange)
+        if (doLookAtRange && areaList.Count > 0)
         {
             Vector3 center = new Vector3();
             foreach (var area in areaList)
             {
                 center += area;
             }
-            // With no extra areas this divides by zero and yields a NaN centre.
             center /= areaList.Count;
 
             Vector3 diff = transform.position - center;
@@ -226,8 +225,8 @@ public class Tako : MonoBehaviour
         {
             targetPos += area;
         }
-        // Turns back toward its areas over 0.1 s; the same zero-area caveat applies.
-        targetPos /= areaList.Count;
+        // Turns back toward its areas over 0.1 s; with no areas it keeps its attack facing.
+        targetPos = areaList.Count > 0 ? targetPos / areaList.Count : transform.position - originForward;
 
         while (tick < time)
         {
@@ -246,8 +245,9 @@ public class Tako : MonoBehaviour
     public void Dead()
     {
         // Once dead, the octopus stays dead until something else resets state; Update idles no
-        // more.
+        // more, and an emerge or attack still running is stopped.
         state = State.dead;
+        StopAllCoroutines();
 
         //死亡エフェクト発生
         deadFX.SetActive(true);

@@ -47,6 +47,7 @@ public class Tornado : MonoBehaviour, IRestart
         transform.position = Vector3.Lerp(originPos, wanderPos, Random.value);
         dir = Random.value > 0.5f ? 1 : -1;
         rotate = Random.Range(0, 360);
+        transform.localScale = Vector3.one;
 
         isActive = false;
         rigidsInTornado.Clear();

@@ -110,6 +110,10 @@ public class Vulcano : MonoBehaviour, IRestart {
 
 	public GameObject CreateRock() {
 		GameObject rock;
+		// Pooled rocks go with the pool parent when their scene unloads.
+		if (rockPoolParent == null) {
+			rockPoolList.Clear();
+		}
 		// Takes from the end of the list so removal does not shift the other entries.
 		if (rockPoolList.Count > 0) {
 			int lastIndex = rockPoolList.Count - 1;

@@ -1,4 +1,3 @@
-using System.IO;
 using HeadlessPlayer;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -84,10 +83,7 @@ public class CreatureTests : GameTest
     public void HunterFacingABeastSpearsItAndLives()
     {
         // Level 13 from the data folder, with the hunter turned east, towards the beast's islet.
-        UseDiskLevels();
-        File.Copy(Path.Combine(BundledLevels, "Level13.png"), Path.Combine(DiskLevels, "Level13.png"));
-        File.WriteAllText(Path.Combine(DiskLevels, "Level13.txt"),
-            File.ReadAllText(Path.Combine(BundledLevels, "Level13.txt")).Replace("\"rotation\":270", "\"rotation\":90"));
+        UseDiskLevel(13, "\"rotation\":270", "\"rotation\":90");
         Boot(13);
         GameHost.TapCover();
         var hunter = Trap<Hunter>();
@@ -157,13 +153,29 @@ public class CreatureTests : GameTest
         Assert.True(GameHost.RunUntil(() => r0.isDead, 60));
         AssertLost(1);
 
-        // Next round the stroke bends to 0.83 units from it: it dies and the team passes.
+        // Next round, as it emerges, a stroke 0.8 units from it kills it: it stays dead and the team passes.
         tako = Trap<Tako>();
-        GameHost.Drag(r0.transform.position, new Vector3(3.7f, 0, 3.2f), sufferer);
+        GameHost.Drag(r0.transform.position, sufferer);
+        Assert.True(GameHost.RunUntil(() => tako.state == Tako.State.ready, 60));
+        var at = tako.transform.position;
+        GameHost.Drag(at + new Vector3(0.8f, 0, 0), at + new Vector3(0.8f, 0, 0.3f));
         Assert.True(tako.isDead);
         Assert.True(tako.deadFX.activeSelf);
         Assert.True(GameHost.RunUntil(() => G.ui.completePage.activeSelf, 1000));
+        Assert.True(tako.isDead);
         Assert.Equal(1, G.level.retryCount);
+        Assert.Empty(Engine.errors);
+    }
+
+    [Fact]
+    public void TakoWithoutMarkerAreasKeepsItsFacing()
+    {
+        // Level 17 from the data folder, its octopus with no marker area.
+        UseDiskLevel(17, "\"posIdx0\":0,\"radius0\"", "\"posIdx0\":-1,\"radius0\"");
+        Boot(17);
+        GameHost.TapCover();
+        GameHost.Step();
+        Assert.Equal(Vector3.forward, Trap<Tako>().transform.forward);
         Assert.Empty(Engine.errors);
     }
 }

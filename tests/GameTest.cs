@@ -50,6 +50,15 @@ public abstract class GameTest : IDisposable
         Settings.dataPath = Path.Combine(prefsDir, "Game", "Data");
     }
 
+    /// <summary>Bundled level n in DiskLevels, one text of its JSON replaced, read from there (after GameHost.Setup).</summary>
+    protected void UseDiskLevel(int n, string oldText, string newText)
+    {
+        UseDiskLevels();
+        var bundled = Path.Combine(BundledLevels, "Level" + n);
+        File.Copy(bundled + ".png", Path.Combine(DiskLevels, "Level" + n + ".png"));
+        File.WriteAllText(Path.Combine(DiskLevels, "Level" + n + ".txt"), File.ReadAllText(bundled + ".txt").Replace(oldText, newText));
+    }
+
     /// <summary>Boots with the given level saved as the current one.</summary>
     protected void Boot(int level = 1)
     {
