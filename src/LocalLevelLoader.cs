@@ -152,6 +152,7 @@ public class LocalLevelLoader : MonoBehaviour
         {
             txt = uwr.downloadHandler.text;
         }
+        uwr.Dispose();
 
         if (!string.IsNullOrEmpty(txt))
         {
@@ -195,6 +196,7 @@ public class LocalLevelLoader : MonoBehaviour
         {
             tex = DownloadHandlerTexture.GetContent(uwr);
         }
+        uwr.Dispose();
 
         if (i < thumbs.Count)
         {
@@ -292,6 +294,7 @@ public class LocalLevelLoader : MonoBehaviour
         {
             txt = uwr.downloadHandler.text;
         }
+        uwr.Dispose();
     }
 
     IEnumerator LoadImg()
@@ -315,5 +318,6 @@ public class LocalLevelLoader : MonoBehaviour
             // Point filtering keeps each pixel exact when the level image is sampled.
             tex.filterMode = FilterMode.Point;
         }
+        uwr.Dispose();
     }
 }

@@ -76,6 +76,8 @@ public class SkinPage : MonoBehaviour
         G.ui.RefreshDiamondsAndCoins();
         G.showPiece.SetCameraActive(true);
         G.ui.RefreshShowBanner();
+        // A switch cut short by a close (its coroutine stops on disable) runs again on reopening.
+        if(purchaseBtnContainer.transform.localScale == Vector3.zero) SwichPurchaseBtns(switchBtnPage);
     }
 
     void OnDisable()
@@ -91,11 +93,13 @@ public class SkinPage : MonoBehaviour
         // page at once.
         if(switchBtnCorou != null) StopCoroutine(switchBtnCorou);
         if(switchBtnTween != null) switchBtnTween.Kill();
+        switchBtnPage = page;
         switchBtnCorou = StartCoroutine(_SwichPurchaseBtns(page));
     }
 
     Coroutine switchBtnCorou;
     Tween switchBtnTween;
+    int switchBtnPage;
     IEnumerator _SwichPurchaseBtns(int page)
     {
         // The buttons shrink to zero, the page is swapped while they are hidden, and then they

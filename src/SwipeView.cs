@@ -198,15 +198,15 @@ IBeginDragHandler, IDragHandler, IEndDragHandler
         float dTime = Time.time - beginSwipeTime;
         float velocity = (eventData.position.x - beginSwipePos.x) / dTime;
         // A last frame delta or an average velocity past its threshold picks the direction.
-        // Otherwise the content must be dragged more than half a page from x = 0. swipeDir keeps
-        // its earlier value, normally 0, when nothing matches.
+        // Otherwise the content must be dragged more than half a page from the current page.
+        // swipeDir keeps its earlier value, normally 0, when nothing matches.
         if (eventData.delta.x > endDragThreshold || velocity > velocityThreshold)
             swipeDir = -1;
         else if (eventData.delta.x < -endDragThreshold || velocity < -velocityThreshold)
             swipeDir = 1;
-        else if (content.anchoredPosition.x > pageWidth * 0.5f)
+        else if (content.anchoredPosition.x + currPage * pageWidth > pageWidth * 0.5f)
             swipeDir = -1;
-        else if (content.anchoredPosition.x < -pageWidth * 0.5f)
+        else if (content.anchoredPosition.x + currPage * pageWidth < -pageWidth * 0.5f)
             swipeDir = 1;
 
         state = State.swipe;

@@ -251,8 +251,8 @@ public class UIManager : MonoBehaviour, IRestart
         {
             if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android)
             {
-                // On phones, -1 is passed as the pointer id, which checks the mouse pointer.
-                return UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(-1);
+                // On phones, the first touch's finger id is passed; -1, the mouse pointer, only with no touch.
+                return UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(Input.touchCount > 0 ? Input.GetTouch(0).fingerId : -1);
             }
             else
             {

@@ -10,14 +10,18 @@ public class UmengAnalytics : MonoBehaviour
     /// <summary>
     /// dt1 marks when level timing started; TimeOff measures from it.
     /// </summary>
-    private DateTime dt1 = DateTime.Now, dt2 = DateTime.Now;
+    private DateTime dt1 = DateTime.UtcNow, dt2 = DateTime.Now;
     void Awake()
     {
-        // The first instance becomes the singleton. Later instances still survive scene loads but
-        // are never referenced.
+        // The first instance becomes the singleton. Later instances, from the scene loaded again,
+        // are destroyed.
         if (instance == null)
         {
             instance = this;
+        }
+        else
+        {
+            Destroy(gameObject);
         }
 
         DontDestroyOnLoad(gameObject);
@@ -60,7 +64,7 @@ public class UmengAnalytics : MonoBehaviour
     /// </summary>
     public void LevelStatus(string status, int level = 0)
     {
-        TjManager.Instance.TJCustomEvent("um_ plus_game_level_game_status", (status));
+        TjManager.Instance.TJCustomEvent("um_plus_game_level_game_status", (status));
         if (status == "1")
         {
             TjManager.Instance.FinishLevel($"level_{level}");

@@ -211,6 +211,7 @@ public class UnlockPage : MonoBehaviour
 						G.level.rescuer0.SetSkin(unlockIndex);
 						G.level.rescuer1.SetSkin(unlockIndex);
                          TjManager.Instance.TJCustomEvent("onVideoCompleted","hdyj_AD_skin");
+                        ShowUnlock(SkinType.Rescuer, unlockIndex, true);
 					}
 					else
 					{
@@ -233,6 +234,7 @@ public class UnlockPage : MonoBehaviour
                         G.record.SaveHeliSkin();
                         G.level.helicopter.SetSkin(unlockIndex);
                         TjManager.Instance.TJCustomEvent("onVideoCompleted","hdyj_AD_skin_mfzs");
+                        ShowUnlock(SkinType.Heli, unlockIndex, true);
 					}
 					else
 					{
@@ -241,9 +243,6 @@ public class UnlockPage : MonoBehaviour
 					}
 				} );
             }
-            // Runs right after the ad is requested, not from its callback, so the unlock animation
-            // starts at once.
-            ShowUnlock(skinType, unlockIndex, true);
         }
     }
 

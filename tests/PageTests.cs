@@ -150,6 +150,26 @@ public class PageTests : GameTest
         Engine.SendDrag(swipe, "end", new Vector2(720, 900), new Vector2(20, 0));
         Page(0);
 
+        // Closed within 0.2 s of a page change (a tap on the shown skin), the page
+        // reopens with its purchase buttons.
+        GameHost.Tap(swipe.rightButton);
+        GameHost.Tap(page.rescuerSkinPage.skinItems[0].btn);
+        Assert.False(page.gameObject.activeSelf);
+        OpenSkinPage();
+        Page(1);
+
+        // On a 1440-pixel-wide phone, a slow drag from page 1 over half a page back
+        // goes back to page 0.
+        Settings.screenWidth = 1440;
+        Settings.screenHeight = 2560;
+        Engine.SendDrag(swipe, "begin", new Vector2(100, 1300), new Vector2(0, 0));
+        Engine.Frames(60);
+        Engine.SendDrag(swipe, "drag", new Vector2(700, 1300), new Vector2(600, 0));
+        Engine.Frames(60);
+        Engine.SendDrag(swipe, "drag", new Vector2(1300, 1300), new Vector2(600, 0));
+        Engine.SendDrag(swipe, "end", new Vector2(1300, 1300), new Vector2(0, 0));
+        Page(0);
+
         GameHost.Tap(page.closeBtn);
         Assert.False(page.gameObject.activeSelf);
         Assert.False(G.showPiece.rescuerCam.gameObject.activeSelf || G.showPiece.heliCam.gameObject.activeSelf);
@@ -286,6 +306,17 @@ public class PageTests : GameTest
         Assert.True(GameHost.RunUntil(() => up.noThanksBtn.gameObject.activeSelf, 150));
         GameHost.Tap(up.noThanksBtn);
         Assert.Equal((4, 1 | 1 << skin), (Saved("CurrLevelIdx"), Saved("UnlockRescuerSkin")));
+
+        // The offer stays while the ad plays; a failed ad grants and shows nothing, and
+        // the complete page stays.
+        up = Sell();
+        Sdk.SetAdSucceeds("skin", false);
+        Assert.True(Engine.Tap(up.getBtn));
+        Assert.True(up.sellContainer.activeSelf && !up.confetti.activeSelf);
+        GameHost.Step();
+        Assert.False(up.gameObject.activeSelf);
+        Assert.True(G.ui.completePage.activeSelf);
+        Assert.Equal(1 | 1 << skin, Saved("UnlockRescuerSkin"));
 
         // Left alone, the offer takes the ad at 7 s, and the unlock page goes on 7 s later.
         up = Sell();
@@ -465,6 +496,22 @@ public class PageTests : GameTest
         icon = buy.GetComponent<IconValueSet>().icon;
         Assert.Equal(("PurchaseDisabled", "IconDisabled"), (buy.image.sprite.name, icon.sprite.name));
         Assert.Equal(-38f, icon.transform.localPosition.x);
+
+        // On a phone a finger on a button is over the UI: the stroke it begins paints nothing.
+        GameHost.Tap(G.ui.skinPage.closeBtn);
+        Settings.platform = RuntimePlatform.Android;
+        var grid = (byte[,])G.level.farmGroup.globalGrid.Clone();
+        Engine.SetTouch(Engine.ScreenCenter((RectTransform)G.ui.retryBtn.button.transform), 0, TouchPhase.Began);
+        GameHost.Step();
+        var from = G.level.rescuer0.transform.position;
+        var to = G.level.sufferer.transform.position;
+        for (float t = 0f; t <= 1f; t += 0.1f)
+        {
+            Engine.SetTouch(Camera.main.WorldToScreenPoint(Vector3.Lerp(from, to, t)), 0, TouchPhase.Moved);
+            GameHost.Step();
+        }
+        Engine.ClearTouches();
+        Assert.Equal(grid, G.level.farmGroup.globalGrid);
 
         Settings.screenWidth = 540;
         Settings.screenHeight = 960;

@@ -139,7 +139,7 @@ public class ProgressTests : GameTest
         {
             "TjManager.TJCustomEvent level_3 关卡3",
             "TjManager.StartLevel level_3",
-            "TjManager.TJCustomEvent um_ plus_game_level_game_status 0",
+            "TjManager.TJCustomEvent um_plus_game_level_game_status 0",
             "TjManager.TJCustomEvent um_plus_game_level_game_duration 0",
         }, Sdk.calls.Where(c => c.StartsWith("TjManager")).ToArray());
         Assert.Empty(Engine.errors);

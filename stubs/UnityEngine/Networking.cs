@@ -78,6 +78,11 @@ namespace UnityEngine.Networking
             return new UnityWebRequestAsyncOperation { isDone = true };
         }
 
+        /// <summary>Releases the request; the stand-in holds nothing native.</summary>
+        public void Dispose()
+        {
+        }
+
         void Fail(string message)
         {
             m_IsNetworkError = true;
