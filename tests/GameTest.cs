@@ -59,6 +59,21 @@ public abstract class GameTest : IDisposable
         File.WriteAllText(Path.Combine(DiskLevels, "Level" + n + ".txt"), File.ReadAllText(bundled + ".txt").Replace(oldText, newText));
     }
 
+    /// <summary>A finger put down at the screen point start, moved along from..to (world) and lifted at to.</summary>
+    protected static void FingerStroke(Vector2 start, Vector3 from, Vector3 to)
+    {
+        Engine.SetTouch(start, 0, TouchPhase.Began);
+        GameHost.Step();
+        for (float t = 0.05f; t <= 1f; t += 0.05f)
+        {
+            Engine.SetTouch(Camera.main.WorldToScreenPoint(Vector3.Lerp(from, to, t)), 0, TouchPhase.Moved);
+            GameHost.Step();
+        }
+        Engine.SetTouch(Camera.main.WorldToScreenPoint(to), 0, TouchPhase.Ended);
+        GameHost.Step();
+        Engine.ClearTouches();
+    }
+
     /// <summary>Boots with the given level saved as the current one.</summary>
     protected void Boot(int level = 1)
     {

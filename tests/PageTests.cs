@@ -501,16 +501,8 @@ public class PageTests : GameTest
         GameHost.Tap(G.ui.skinPage.closeBtn);
         Settings.platform = RuntimePlatform.Android;
         var grid = (byte[,])G.level.farmGroup.globalGrid.Clone();
-        Engine.SetTouch(Engine.ScreenCenter((RectTransform)G.ui.retryBtn.button.transform), 0, TouchPhase.Began);
-        GameHost.Step();
-        var from = G.level.rescuer0.transform.position;
-        var to = G.level.sufferer.transform.position;
-        for (float t = 0f; t <= 1f; t += 0.1f)
-        {
-            Engine.SetTouch(Camera.main.WorldToScreenPoint(Vector3.Lerp(from, to, t)), 0, TouchPhase.Moved);
-            GameHost.Step();
-        }
-        Engine.ClearTouches();
+        FingerStroke(Engine.ScreenCenter((RectTransform)G.ui.retryBtn.button.transform),
+            G.level.rescuer0.transform.position, G.level.sufferer.transform.position);
         Assert.Equal(grid, G.level.farmGroup.globalGrid);
 
         Settings.screenWidth = 540;

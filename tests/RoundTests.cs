@@ -201,18 +201,7 @@ public class RoundTests : GameTest
         GameHost.Drag(Leader, Sufferer);
         Assert.Equal(before, G.level.farmGroup.globalGrid);
 
-        var from = Leader;
-        var to = Sufferer;
-        Engine.SetTouch(Camera.main.WorldToScreenPoint(from), 0, TouchPhase.Began);
-        GameHost.Step();
-        for (float t = 0.05f; t <= 1f; t += 0.05f)
-        {
-            Engine.SetTouch(Camera.main.WorldToScreenPoint(Vector3.Lerp(from, to, t)), 0, TouchPhase.Moved);
-            GameHost.Step();
-        }
-        Engine.SetTouch(Camera.main.WorldToScreenPoint(to), 0, TouchPhase.Ended);
-        GameHost.Step();
-        Engine.ClearTouches();
+        FingerStroke(Camera.main.WorldToScreenPoint(Leader), Leader, Sufferer);
         Assert.NotEqual(before, G.level.farmGroup.globalGrid);
         Assert.True(GameHost.RunUntil(() => G.ui.completePage.activeSelf, 1500));
         Assert.Empty(Engine.errors);
