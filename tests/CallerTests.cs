@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-/// <summary>Entry points the code offers to a caller or a developer build (J47-J57), called on the running game.</summary>
+/// <summary>Entry points the code offers to a caller or a developer build, called on the running game.</summary>
 public class CallerTests : GameTest
 {
     static void Press(KeyCode key)
@@ -25,7 +25,7 @@ public class CallerTests : GameTest
     }
 
     [Fact]
-    public void J47_GoldFingerKeysSetSpeedSwitchRestartAndWipe()
+    public void GoldFingerKeysSetSpeedSwitchRestartAndWipe()
     {
         Boot(160);
         MyGoldFinger.Setup();
@@ -63,7 +63,7 @@ public class CallerTests : GameTest
     }
 
     [Fact]
-    public void J48_GizmosShowOnDesktopPlayersToggleWithF1AndDrawTrapRanges()
+    public void GizmosShowOnDesktopPlayersToggleWithF1AndDrawTrapRanges()
     {
         Settings.platform = RuntimePlatform.WindowsPlayer;
         Boot();
@@ -93,7 +93,7 @@ public class CallerTests : GameTest
     }
 
     [Fact]
-    public void J49_PhotoPieceSwitchesSkinsWithNumberKeys()
+    public void PhotoPieceSwitchesSkinsWithNumberKeys()
     {
         Boot();
         var piece = G.showPiece.rescuer0;
@@ -109,7 +109,7 @@ public class CallerTests : GameTest
     }
 
     [Fact]
-    public void J50_JataTestLogsTheSampleLevelJson()
+    public void JataTestLogsTheSampleLevelJson()
     {
         Boot();
         new GameObject("JataTest").AddComponent<JataTest>();
@@ -121,7 +121,7 @@ public class CallerTests : GameTest
     }
 
     [Fact]
-    public void J51_EditorHelpersRefreshTheFarmAndAssignTheCameraOffset()
+    public void EditorHelpersRefreshTheFarmAndAssignTheCameraOffset()
     {
         Boot();
         var farm = G.level.farmGroup;
@@ -148,7 +148,7 @@ public class CallerTests : GameTest
     }
 
     [Fact]
-    public void J52_ReviewDialogOpensTheStoreOnYes()
+    public void ReviewDialogOpensTheStoreOnYes()
     {
         Boot();
         var answers = new System.Collections.Generic.List<bool>();
@@ -176,7 +176,7 @@ public class CallerTests : GameTest
     }
 
     [Fact]
-    public void J53_FabricStartsNoKitOnDesktopAndCallsKitsItCanResolve()
+    public void FabricStartsNoKitOnDesktopAndCallsKitsItCanResolve()
     {
         Boot();
         Fabric.Runtime.Fabric.Initialize();
@@ -191,7 +191,7 @@ public class CallerTests : GameTest
     }
 
     [Fact]
-    public void J54_ScreenShotHidesTheGizmosOnce()
+    public void ScreenShotHidesTheGizmosOnce()
     {
         Boot();
         Press(KeyCode.F1);
@@ -206,7 +206,7 @@ public class CallerTests : GameTest
     }
 
     [Fact]
-    public void J55_SignatureIsCorrectOnDesktopButNotOnAnUnsignedDevice()
+    public void SignatureIsCorrectOnDesktopButNotOnAnUnsignedDevice()
     {
         Boot();
         Assert.True(SignatureVerify.IsCorrect());
@@ -221,7 +221,7 @@ public class CallerTests : GameTest
     }
 
     [Fact]
-    public void J56_FarmSnapshotSavesAndLoadsTheGrid()
+    public void FarmSnapshotSavesAndLoadsTheGrid()
     {
         Boot();
         var farm = G.level.farmGroup;
@@ -247,7 +247,7 @@ public class CallerTests : GameTest
     }
 
     [Fact]
-    public void J57_LevelControlBuildsACallersLevelAndFallsBackOrWraps()
+    public void LevelControlBuildsACallersLevelAndFallsBackOrWraps()
     {
         Boot();
         G.levelMaker.LoadLevel(VulcanoLevel());
@@ -269,7 +269,7 @@ public class CallerTests : GameTest
     }
 
     [Fact]
-    public void J57_PrevLevelStopsAtLevelOne()
+    public void PrevLevelStopsAtLevelOne()
     {
         Boot();
         G.levelManager.PrevLevel();

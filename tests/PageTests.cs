@@ -7,8 +7,8 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 7: pages and the skin economy (J8, J10-J18, J2 from disk); issue 9's free-button slip is
-// asserted in J12 (and J13 taps the free button after a purchase too).
+// Pages and the skin economy, and levels from disk; the free button's return after an unlock is
+// asserted for the rescuer skins (and the helicopter skins tap the free button after a purchase too).
 public class PageTests : GameTest
 {
     static void Ad(string slot)
@@ -58,7 +58,7 @@ public class PageTests : GameTest
     }
 
     [Fact]
-    public void J8_SkipButtonRestartsTheLevelWithTheHintAfterAWatchedAd()
+    public void SkipButtonRestartsTheLevelWithTheHintAfterAWatchedAd()
     {
         Boot(4);
         Assert.False(G.ui.skipBtn.button.gameObject.activeSelf);
@@ -93,7 +93,7 @@ public class PageTests : GameTest
     }
 
     [Fact]
-    public void J10_SkinButtonShowsOnceTheShopIsOpenAndItsBadgeFollowsWhatCanBeHad()
+    public void SkinButtonShowsOnceTheShopIsOpenAndItsBadgeFollowsWhatCanBeHad()
     {
         // A fresh record: no diamonds, nothing affordable, but the free unlocks are due.
         Boot();
@@ -127,7 +127,7 @@ public class PageTests : GameTest
     }
 
     [Fact]
-    public void J11_SkinPageOpensSwitchesPagesAndCloses()
+    public void SkinPageOpensSwitchesPagesAndCloses()
     {
         Start(1, () => G.canShowUISelect = true);
         var page = G.ui.skinPage;
@@ -178,7 +178,7 @@ public class PageTests : GameTest
     }
 
     [Fact]
-    public void J12_RescuerSkinsAreEquippedBoughtAndGivenForAnAd()
+    public void RescuerSkinsAreEquippedBoughtAndGivenForAnAd()
     {
         MyPlayerPrefs.SetInt("UnlockRescuerSkin", 127);
         MyPlayerPrefs.SetInt("DiamondCount", 35);
@@ -214,7 +214,7 @@ public class PageTests : GameTest
         Assert.True(G.ui.unlockPage.gameObject.activeSelf);
         Assert.Equal(skin, G.ui.unlockPage.rescuerSkinIdx);
         DismissUnlockPage();
-        // Issue 9: the free button is enabled again once the unlock is over.
+        // The free button is enabled again once the unlock is over.
         Assert.True(sp.freeBtn.enabled);
 
         // Eight owned cost 40: the purchase button does nothing.
@@ -231,7 +231,7 @@ public class PageTests : GameTest
     }
 
     [Fact]
-    public void J13_HelicopterSkinsAreEquippedBoughtAndGivenForAnAd()
+    public void HelicopterSkinsAreEquippedBoughtAndGivenForAnAd()
     {
         MyPlayerPrefs.SetInt("UnlockHeliSkin", 127);
         MyPlayerPrefs.SetInt("CoinCount", 140);
@@ -277,7 +277,7 @@ public class PageTests : GameTest
     }
 
     [Fact]
-    public void J14_WinningASellLevelOffersALockedSkinForAnAd()
+    public void WinningASellLevelOffersALockedSkinForAnAd()
     {
         UnlockPage Sell()
         {
@@ -336,7 +336,7 @@ public class PageTests : GameTest
     }
 
     [Fact]
-    public void J15_LevelSelectListsTheLevelsAndGoesToTheTappedOne()
+    public void LevelSelectListsTheLevelsAndGoesToTheTappedOne()
     {
         PlayerPrefs.SetFloat("LevelSelectUI_ViewY", 0.25f);
         Start(1, () => G.canShowUISelect = true);
@@ -363,7 +363,7 @@ public class PageTests : GameTest
     }
 
     [Fact]
-    public void J16_LevelSelectToolsClearAddAndOpenTheSkinPage()
+    public void LevelSelectToolsClearAddAndOpenTheSkinPage()
     {
         string[] keys = { "DiamondCount", "CoinCount", "UnlockRescuerSkin", "RescuerSkin", "UnlockHeliSkin", "HeliSkin", "HasOpenSkin" };
         int[] before = { 7, 30, 5, 2, 3, 1, 1 };
@@ -394,7 +394,7 @@ public class PageTests : GameTest
     }
 
     [Fact]
-    public void J2_DiskLevelsAreScannedAndLoadedFromTheDataFolder()
+    public void DiskLevelsAreScannedAndLoadedFromTheDataFolder()
     {
         Start(10, () =>
         {
@@ -420,7 +420,7 @@ public class PageTests : GameTest
     }
 
     [Fact]
-    public void J17_EscapeOpensTheQuitDialogWhoseButtonsCallTheSdk()
+    public void EscapeOpensTheQuitDialogWhoseButtonsCallTheSdk()
     {
         Start(1, () => Sdk.channel = "oppo");
         var quit = UnityEngine.Object.FindObjectsOfType<QuitUI>().Single();
@@ -467,7 +467,7 @@ public class PageTests : GameTest
     }
 
     [Fact]
-    public void J18_FingerSafeAreaIconBesideValueAndDisabledSprites()
+    public void FingerSafeAreaIconBesideValueAndDisabledSprites()
     {
         MyPlayerPrefs.SetInt("DiamondCount", 5);
         Start(1, () => G.canShowUISelect = true);

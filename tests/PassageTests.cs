@@ -5,8 +5,8 @@ using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>
-/// Issue 6, the objects that pass the team on or hold it up: fruit and monkey (J37, level 16), cave
-/// pair (J39, level 18), raft (J40, level 19), mermaid (J41, level 20). Each round is started by the
+/// The objects that pass the team on or hold it up: fruit and monkey (level 16), cave pair (level
+/// 18), raft (level 19), mermaid (level 20). Each round is started by the
 /// cover tap and played by mouse strokes over the shallows, as a player does.
 /// </summary>
 public class PassageTests : GameTest

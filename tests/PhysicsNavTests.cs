@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// Issue 3: ground painted through the game's FarmPaint becomes walkable, and the game's PathFinder finds the way.
+// Ground painted through the game's FarmPaint becomes walkable, and the game's PathFinder finds the way.
 public class PhysicsNavTests : GameTest
 {
     [Fact]

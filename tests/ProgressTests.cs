@@ -5,14 +5,14 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 
-// Issue 5: the round end to end (J1 boot order, J2/J4 level list and progress, J3 level build,
-// J5/J9 complete page, Next and the wallet, J6 cover and J45 its analytics, J7 retry).
+// The round end to end: boot order, level list and progress, level build, complete page, Next and
+// the wallet, the cover and its analytics, retry.
 public class ProgressTests : GameTest
 {
     static int[] Scenes() => Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).buildIndex).ToArray();
 
     [Fact]
-    public void J1_UISceneJoinsTheBootSceneThenScene2AndTheBlackScreenHidesAFrameAfterTheLoad()
+    public void UISceneJoinsTheBootSceneThenScene2AndTheBlackScreenHidesAFrameAfterTheLoad()
     {
         Engine.LoadFirstScene(0);
         GameHost.Step();
@@ -38,7 +38,7 @@ public class ProgressTests : GameTest
     }
 
     [Fact]
-    public void J2J4_LevelListResumeFallbackAndLoopedLevels()
+    public void LevelListResumeFallbackAndLoopedLevels()
     {
         Boot(2);
         var lm = G.levelManager;
@@ -69,7 +69,7 @@ public class ProgressTests : GameTest
     }
 
     [Fact]
-    public void J3_TheRoundsObjectsComeFromTheLevelFiles()
+    public void TheRoundsObjectsComeFromTheLevelFiles()
     {
         Boot(23);
         var level = G.level;
@@ -95,7 +95,7 @@ public class ProgressTests : GameTest
     }
 
     [Fact]
-    public void J3_AnImageWithoutTheSuffererLogsAndStillLoads()
+    public void AnImageWithoutTheSuffererLogsAndStillLoads()
     {
         Boot();
         var tex = Resources.Load<Texture2D>("LevelData/Level23");
@@ -120,7 +120,7 @@ public class ProgressTests : GameTest
     }
 
     [Fact]
-    public void J6_CoverTapShowsTheTopBarAndStartsTheLevel()
+    public void CoverTapShowsTheTopBarAndStartsTheLevel()
     {
         MyPlayerPrefs.SetInt("DiamondCount", 5);
         MyPlayerPrefs.SetInt("CoinCount", 7);
@@ -146,7 +146,7 @@ public class ProgressTests : GameTest
     }
 
     [Fact]
-    public void J7_RetryRebuildsTheLevelAndDropsItsCoins()
+    public void RetryRebuildsTheLevelAndDropsItsCoins()
     {
         Boot(2);
         GameHost.TapCover();
@@ -167,7 +167,7 @@ public class ProgressTests : GameTest
     }
 
     [Fact]
-    public void J9J5_NextBanksTheStarsLoadsTheNextLevelAndTheWalletSurvivesANewBoot()
+    public void NextBanksTheStarsLoadsTheNextLevelAndTheWalletSurvivesANewBoot()
     {
         Boot(2);
         Assert.True(GameHost.PlayToWin(3000));

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-/// <summary>The round from the cover tap to the win or the lost retry (issue 5: J20-J28, J44).</summary>
+/// <summary>The round from the cover tap to the win or the lost retry.</summary>
 public class RoundTests : GameTest
 {
     static Vector3 Leader => G.level.rescuer0.transform.position;
@@ -37,7 +37,6 @@ public class RoundTests : GameTest
         Assert.True(Vector3.Distance(expected, actual) < within, expected + " != " + actual);
     }
 
-    // J20
     [Fact]
     public void HintPlaysOnLevelsOneAndTwoAndTheFirstStrokeStopsIt()
     {
@@ -60,7 +59,6 @@ public class RoundTests : GameTest
         Assert.Empty(Engine.errors);
     }
 
-    // J21
     [Fact]
     public void HelpSignLeavesAfterItsTimeOrOnTheFirstStrokeAndPraiseShowsAtTheSufferer()
     {
@@ -95,7 +93,6 @@ public class RoundTests : GameTest
         Assert.Empty(Engine.errors);
     }
 
-    // J22
     [Fact]
     public void CameraFramesASmallMapOrPansThenFollowsTheFinger()
     {
@@ -137,7 +134,6 @@ public class RoundTests : GameTest
         Assert.Empty(Engine.errors);
     }
 
-    // J23
     [Fact]
     public void StrokeRaisesShallowCellsAndRebuildsTheTopQuads()
     {
@@ -191,7 +187,7 @@ public class RoundTests : GameTest
         Assert.Empty(Engine.errors);
     }
 
-    // J23 on a phone: the stroke comes from a finger.
+    // On a phone the stroke comes from a finger.
     [Fact]
     public void OnAPhoneAFingerStrokePaintsAndWinsWhileAMouseDragPaintsNothing()
     {
@@ -207,7 +203,7 @@ public class RoundTests : GameTest
         Assert.Empty(Engine.errors);
     }
 
-    // J24, shortest mode
+    // Shortest mode.
     [Fact]
     public void TeamWalksTheNavPathWithTheSecondBearerBehind()
     {
@@ -228,7 +224,7 @@ public class RoundTests : GameTest
         Assert.Empty(Engine.errors);
     }
 
-    // J24, followFinger mode. One continuous stroke, held on the sufferer, so the leader reaches
+    // FollowFinger mode. One continuous stroke, held on the sufferer, so the leader reaches
     // the sufferer before any path search ran (findGoalIdx is still -1).
     [Fact]
     public void FollowFingerWalksTheDrawnLineAndAHeldStrokeStillPicksUp()
@@ -254,7 +250,7 @@ public class RoundTests : GameTest
         Assert.Empty(Engine.errors);
     }
 
-    // J25, J26 (and J45 for the win)
+    // The win, and its analytics.
     [Fact]
     public void ReachingTheSuffererPicksUpCarriesBackAndWins()
     {
@@ -283,7 +279,7 @@ public class RoundTests : GameTest
         Assert.Empty(Engine.errors);
     }
 
-    // J27 (and J45 for the loss)
+    // The loss, and its analytics.
     [Fact]
     public void BombKillsTheTeamFadesFailsAndRetriesWithoutHelpSign()
     {
@@ -316,7 +312,6 @@ public class RoundTests : GameTest
         Assert.Empty(Engine.errors);
     }
 
-    // J28
     [Fact]
     public void CoinAndDiamondOnTheRouteFlyToTheBarAndCount()
     {
@@ -331,7 +326,6 @@ public class RoundTests : GameTest
         Assert.Empty(Engine.errors);
     }
 
-    // J44
     [Fact]
     public void ThemeAndOceanFollowTheLevel()
     {
