@@ -65,7 +65,7 @@ public class Beast : MonoBehaviour, IRestart {
     /// wolf, 1 the bear); a known skinName overrides it, and an unknown name keeps the theme
     /// default.
     /// </summary>
-    public void SetJata(TrapJata jata) {
+    public void SetData(TrapData data) {
         int skinIdx = 0;
         if (G.level.theme == 0) {
             skinIdx = 0;
@@ -73,22 +73,22 @@ public class Beast : MonoBehaviour, IRestart {
             skinIdx = 2;
         }
 
-        if (jata.skinName == "wolf") {
+        if (data.skinName == "wolf") {
             skinIdx = 0;
         }
-        if (jata.skinName == "puma") {
+        if (data.skinName == "puma") {
             skinIdx = 1;
         }
-        if (jata.skinName == "bear") {
+        if (data.skinName == "bear") {
             skinIdx = 2;
         }
-        if (jata.skinName == "yeti") {
+        if (data.skinName == "yeti") {
             skinIdx = 3;
         }
-        if (jata.skinName == "hunter") {
+        if (data.skinName == "hunter") {
             skinIdx = 4;
         }
-        if (jata.skinName == "wani") {
+        if (data.skinName == "wani") {
             skinIdx = 5;
         }
 
@@ -122,17 +122,17 @@ public class Beast : MonoBehaviour, IRestart {
         }
 
         // The placed position becomes the Restart position as well.
-        originPos = transform.position = jata.pos;
+        originPos = transform.position = data.pos;
         // A rotation of zero is treated as unset and replaced by 90 degrees. The replacement is
-        // written back into jata, so reusing the same jata sees 90.
-        if (Mathf.Approximately(jata.rotation, 0)) {
-            jata.rotation = 90f;
+        // written back into data, so reusing the same data sees 90.
+        if (Mathf.Approximately(data.rotation, 0)) {
+            data.rotation = 90f;
         }
-        transform.localRotation = Quaternion.Euler(0f, jata.rotation, 0f);
+        transform.localRotation = Quaternion.Euler(0f, data.rotation, 0f);
 
         // A negative posIdx0 means no wander point, so the agent keeps its default behaviour.
-        if (jata.posIdx0 >= 0) {
-            agent.SetWanderPos(originPos, jata.pos0);
+        if (data.posIdx0 >= 0) {
+            agent.SetWanderPos(originPos, data.pos0);
         }
     }
 

@@ -20,12 +20,12 @@ public class Bomb : MonoBehaviour {
         anim.SetTrigger("Action");
     }
 
-    public void SetJata(TrapJata jata) {
-        transform.position = jata.pos;
-        obj.transform.localScale = new Vector3(jata.scale, jata.scale, jata.scale);
+    public void SetData(TrapData data) {
+        transform.position = data.pos;
+        obj.transform.localScale = new Vector3(data.scale, data.scale, data.scale);
         // The trigger radius follows the model scale with a 0.3 margin; for example, scale 2 gives
         // radius 1.3.
-        sphereCollider.radius = jata.scale * 0.5f + 0.3f;
+        sphereCollider.radius = data.scale * 0.5f + 0.3f;
     }
 
     /// <summary>

@@ -18,9 +18,9 @@ public class Cave : MonoBehaviour {
     public PortalFind portalFind;
     private float findPathTick;
 
-    public void SetJata(TrapJata jata) {
-        transform.position = jata.pos;
-        transform.localRotation = Quaternion.Euler(0f, jata.rotation, 0f);
+    public void SetData(TrapData data) {
+        transform.position = data.pos;
+        transform.localRotation = Quaternion.Euler(0f, data.rotation, 0f);
         goal = G.goals.GetNearestGoal(transform.position);
     }
 

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 public class Fruit : MonoBehaviour {
-    public void SetJata(TrapJata jata) {
-        transform.position = jata.pos;
+    public void SetData(TrapData data) {
+        transform.position = data.pos;
     }
 
     public void Hide() {

@@ -32,9 +32,9 @@ public class Helicopter : MonoBehaviour, IRestart {
         }
     }
 
-    public void SetJata(EntityJata jata) {
-        transform.rotation = Quaternion.Euler(0, jata.rotation, 0);
-        transform.localScale = Vector3.one * jata.scale;
+    public void SetData(EntityData data) {
+        transform.rotation = Quaternion.Euler(0, data.rotation, 0);
+        transform.localScale = Vector3.one * data.scale;
     }
 
     private void Start() {

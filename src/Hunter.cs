@@ -31,7 +31,7 @@ public class Hunter : MonoBehaviour, IRestart
     Animator anim;
     Rigidbody rigid;
 
-    internal TrapJata jata;
+    internal TrapData data;
 
     internal float rotateTick;
 
@@ -53,15 +53,15 @@ public class Hunter : MonoBehaviour, IRestart
     /// <summary>
     /// Must run before Restart, since Restart copies originPos and originRot onto the transform.
     /// </summary>
-    public void SetJata(TrapJata jata)
+    public void SetData(TrapData data)
     {
-        originPos = transform.position = jata.pos;
-        originRot = Quaternion.Euler(0, jata.rotation, 0);
+        originPos = transform.position = data.pos;
+        originRot = Quaternion.Euler(0, data.rotation, 0);
 
-        this.jata = jata;
+        this.data = data;
 
-        this.angleRange = jata.angle;
-        this.radiusRange = jata.radius;
+        this.angleRange = data.angle;
+        this.radiusRange = data.radius;
 
         // A zero radius means unlimited reach, so 100 stands in as a long ray.
         if (Mathf.Approximately(this.radiusRange, 0))
@@ -87,8 +87,8 @@ public class Hunter : MonoBehaviour, IRestart
         if (!spear)
             spear = Instantiate(G.prefab.spear);
 
-        if (jata != null)
-            spear.SetWeapon(jata.weapon);
+        if (data != null)
+            spear.SetWeapon(data.weapon);
 
         spear.transform.parent = G.level.trapParent;
 
@@ -254,11 +254,11 @@ public class Hunter : MonoBehaviour, IRestart
     /// </summary>
     void RefreshRotate()
     {
-        float t0 = jata.rotateInterval0;
+        float t0 = data.rotateInterval0;
         // Cumulative deadlines; intervals 1,2,1,2 give t0=1, t1=3, t2=4, t3=6.
-        float t1 = t0 + jata.rotateInterval1;
-        float t2 = t1 + jata.rotateInterval2;
-        float t3 = t2 + jata.rotateInterval3;
+        float t1 = t0 + data.rotateInterval1;
+        float t2 = t1 + data.rotateInterval2;
+        float t3 = t2 + data.rotateInterval3;
 
         if (t3 > 0)
         {
@@ -274,15 +274,15 @@ public class Hunter : MonoBehaviour, IRestart
             }
             else if (last_rotateTick < t1)
             {
-                newY = jata.rotation1;
+                newY = data.rotation1;
             }
             else if (last_rotateTick < t2)
             {
-                newY = jata.rotation2;
+                newY = data.rotation2;
             }
             else if (last_rotateTick < t3)
             {
-                newY = jata.rotation3;
+                newY = data.rotation3;
             }
             else
             {

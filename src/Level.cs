@@ -63,21 +63,21 @@ public class Level : MonoBehaviour,IRestart
     }
 
     #region SetLevel
-    public void SetThemeJata(LevelJata jata)
+    public void SetThemeData(LevelFileData data)
     {
-        theme = jata.theme;
+        theme = data.theme;
 
         oceanParam = new OceanParam();
-        oceanParam.type = jata.ocean;
+        oceanParam.type = data.ocean;
     }
 
-    // Jata ==> Level
-    public void SetJata(LevelJata jata)
+    // Data ==> Level
+    public void SetData(LevelFileData data)
     {
-        SetThemeJata(jata);
-        tutorID = jata.tutorID;
+        SetThemeData(data);
+        tutorID = data.tutorID;
 
-        G.rehearsal.SetJata(jata);
+        G.rehearsal.SetData(data);
         if (theme == 0)
         {
             camFollower.camera.backgroundColor = bgColor0;

@@ -12,20 +12,20 @@ public class LevelMaker : MonoBehaviour {
 	}
 
 	public void LoadLevel(string txt, Texture2D tex) {
-		LevelJata jata = LevelMakerUtility.TextureAndJsonToJata(txt, tex);
-		LoadLevel(jata);
+		LevelFileData data = LevelMakerUtility.TextureAndJsonToData(txt, tex);
+		LoadLevel(data);
 	}
-	public void LoadLevel(LevelJata levelJata) {
-		int width = levelJata.width;
-		int height = levelJata.height;
-		int layerCount = levelJata.layerCount;
-		byte[,] grid = levelJata.grid;
+	public void LoadLevel(LevelFileData levelData) {
+		int width = levelData.width;
+		int height = levelData.height;
+		int layerCount = levelData.layerCount;
+		byte[,] grid = levelData.grid;
 
-		G.level.SetThemeJata(levelJata);
+		G.level.SetThemeData(levelData);
 		SetupFarmGrid(width, height, layerCount, grid);
-		lumps.SetLumps(levelJata.lumps);
+		lumps.SetLumps(levelData.lumps);
 		lumps.SetupLumpCenter();
-		setuper.Setup(this, G.level, levelJata);
+		setuper.Setup(this, G.level, levelData);
 
 		G.level.OnLevelLoadDone();
 	}

@@ -9,13 +9,11 @@ public class LevelMakerSetuper {
     /// Step order matters: positions are collected before traps resolve posIdx, and the sufferer is
     /// placed before the goal list, whose first entry is the sufferer's position.
     /// </summary>
-    public void Setup(LevelMaker levelMaker, Level level, LevelJata levelJata) {
+    public void Setup(LevelMaker levelMaker, Level level, LevelFileData data) {
 
         var lumps = levelMaker.lumps;
 
-        var jata = levelJata;
-
-        level.SetJata(jata);
+        level.SetData(data);
 
         // get all poses
         var tempList = new List<Lump>();
@@ -40,8 +38,8 @@ public class LevelMakerSetuper {
         } else {
             level.rescuer0.originPos = tempList[0].pos;
             level.rescuer1.originPos = tempList[1].pos;
-            level.rescuer0.SetJata(jata.rescuer);
-            level.rescuer1.SetJata(jata.rescuer);
+            level.rescuer0.SetData(data.rescuer);
+            level.rescuer1.SetData(data.rescuer);
         }
 
         // set sufferer
@@ -50,7 +48,7 @@ public class LevelMakerSetuper {
             Debug.LogError("can't find sufferer");
         } else {
             level.sufferer.originPos = lump.pos;
-            level.sufferer.SetJata(jata.sufferer);
+            level.sufferer.SetData(data.sufferer);
         }
 
         // set helicopter
@@ -59,7 +57,7 @@ public class LevelMakerSetuper {
             Debug.LogError("can't find helicopter");
         } else {
             level.helicopter.transform.position = lump.pos;
-            level.helicopter.SetJata(jata.helicopter);
+            level.helicopter.SetData(data.helicopter);
         }
 
         // set goals
@@ -94,58 +92,58 @@ public class LevelMakerSetuper {
         MyTool.DestroyChildren(level.trapParent);
         level.traps.Clear();
         lumps.GetLumps(LumpType.trap, tempList);
-        // Traps are matched to jata.traps by left-to-right position: the i-th trap lump from the
+        // Traps are matched to data.traps by left-to-right position: the i-th trap lump from the
         // left takes the i-th trap entry.
         tempList.Sort((a, b) => {
             return a.pos.x.CompareTo(b.pos.x);
         });
         {
-            int jataTrapsCount = 0;
-            if (jata.traps != null) {
-                jataTrapsCount = jata.traps.Length;
+            int dataTrapsCount = 0;
+            if (data.traps != null) {
+                dataTrapsCount = data.traps.Length;
             }
             // Only the smaller of the two counts is built. Extra trap lumps or extra trap entries
             // are left unused.
-            var count = Mathf.Min(tempList.Count, jataTrapsCount);
+            var count = Mathf.Min(tempList.Count, dataTrapsCount);
             for (var i = 0; i < count; ++i) {
                 var trapLump = tempList[i];
-                var trap = jata.traps[i];
+                var trap = data.traps[i];
                 // The mutated object is the trap entry inside the level data, so pos and pos0 to
                 // pos3 stay on that data after setup.
                 trap.pos = trapLump.pos + trap.offsetPos;
 
-                AssignTrapJataPos(trap);
+                AssignTrapDataPos(trap);
 
                 // Type names are matched without regard to case. An unrecognised name creates
                 // nothing, but its positions are still assigned.
                 if (trap.type.Equals("vulcano", StringComparison.OrdinalIgnoreCase)) {
                     var vulcano = MonoBehaviour.Instantiate<Vulcano>(G.prefab.vulcano);
                     vulcano.transform.SetParent(level.trapParent, true);
-                    vulcano.SetJata(trap);
+                    vulcano.SetData(trap);
                     level.traps.Add(vulcano);
                 }
                 if (trap.type.Equals("steam", StringComparison.OrdinalIgnoreCase)) {
                     var steam = MonoBehaviour.Instantiate<SteamArea>(G.prefab.steam);
                     steam.transform.SetParent(level.trapParent, true);
-                    steam.SetJata(trap);
+                    steam.SetData(trap);
                     level.traps.Add(steam);
                 }
                 if (trap.type.Equals("tornado", StringComparison.OrdinalIgnoreCase)) {
                     var tornado = MonoBehaviour.Instantiate<Tornado>(G.prefab.tornado);
                     tornado.transform.SetParent(level.trapParent, true);
-                    tornado.SetJata(trap);
+                    tornado.SetData(trap);
                     level.traps.Add(tornado);
                 }
                 if (trap.type.Equals("beast", StringComparison.OrdinalIgnoreCase)) {
                     var beast = MonoBehaviour.Instantiate<Beast>(G.prefab.beast);
                     beast.transform.SetParent(level.trapParent, true);
-                    beast.SetJata(trap);
+                    beast.SetData(trap);
                     level.traps.Add(beast);
                 }
                 if (trap.type.Equals("hunter", StringComparison.OrdinalIgnoreCase)) {
                     var hunter = MonoBehaviour.Instantiate<Hunter>(G.prefab.hunter);
                     hunter.transform.SetParent(level.trapParent, true);
-                    hunter.SetJata(trap);
+                    hunter.SetData(trap);
                     level.traps.Add(hunter);
                 }
                 if (trap.type.Equals("meat", StringComparison.OrdinalIgnoreCase)) {
@@ -158,55 +156,55 @@ public class LevelMakerSetuper {
                 if (trap.type.Equals("shark", StringComparison.OrdinalIgnoreCase)) {
                     var shark = MonoBehaviour.Instantiate<Shark>(G.prefab.shark);
                     shark.transform.SetParent(level.trapParent, true);
-                    shark.SetJata(trap);
+                    shark.SetData(trap);
                     level.traps.Add(shark);
                 }
                 if (trap.type.Equals("fruit", StringComparison.OrdinalIgnoreCase)) {
                     var fruit = MonoBehaviour.Instantiate<Fruit>(G.prefab.fruit);
                     fruit.transform.SetParent(level.trapParent, true);
-                    fruit.SetJata(trap);
+                    fruit.SetData(trap);
                     level.traps.Add(fruit);
                 }
                 if (trap.type.Equals("monkey", StringComparison.OrdinalIgnoreCase)) {
                     var monkey = MonoBehaviour.Instantiate<Monkey>(G.prefab.monkey);
                     monkey.transform.SetParent(level.trapParent, true);
-                    monkey.SetJata(trap);
+                    monkey.SetData(trap);
                     level.traps.Add(monkey);
                 }
                 if (trap.type.Equals("tako", StringComparison.OrdinalIgnoreCase)) {
                     var tako = MonoBehaviour.Instantiate<Tako>(G.prefab.tako);
                     tako.transform.SetParent(level.trapParent, true);
-                    tako.SetJata(trap);
+                    tako.SetData(trap);
                     level.traps.Add(tako);
                 }
                 if (trap.type.Equals("cave", StringComparison.OrdinalIgnoreCase)) {
                     var cave = MonoBehaviour.Instantiate<Cave>(G.prefab.cave);
                     cave.transform.SetParent(level.trapParent, true);
-                    cave.SetJata(trap);
+                    cave.SetData(trap);
                     level.traps.Add(cave);
                 }
                 if (trap.type.Equals("raft", StringComparison.OrdinalIgnoreCase)) {
                     var raft = MonoBehaviour.Instantiate<Raft>(G.prefab.raft);
                     raft.transform.SetParent(level.trapParent, true);
-                    raft.SetJata(trap);
+                    raft.SetData(trap);
                     level.traps.Add(raft);
                 }
                 if (trap.type.Equals("mermaid", StringComparison.OrdinalIgnoreCase)) {
                     var mermaid = MonoBehaviour.Instantiate<Mermaid>(G.prefab.mermaid);
                     mermaid.transform.SetParent(level.trapParent, true);
-                    mermaid.SetJata(trap);
+                    mermaid.SetData(trap);
                     level.traps.Add(mermaid);
                 }
                 if (trap.type.Equals("bomb", StringComparison.OrdinalIgnoreCase)) {
                     var bomb = MonoBehaviour.Instantiate<Bomb>(G.prefab.bomb);
                     bomb.transform.SetParent(level.trapParent, true);
-                    bomb.SetJata(trap);
+                    bomb.SetData(trap);
                     level.traps.Add(bomb);
                 }
                 if (trap.type.Equals("swirl", StringComparison.OrdinalIgnoreCase)) {
                     var swirl = MonoBehaviour.Instantiate<Swirl>(G.prefab.swirl);
                     swirl.transform.SetParent(level.trapParent, true);
-                    swirl.SetJata(trap);
+                    swirl.SetData(trap);
                     level.traps.Add(swirl);
                 }
             }
@@ -229,11 +227,11 @@ public class LevelMakerSetuper {
         G.goals.AddGoalDone();
     }
 
-    void AssignTrapJataPos(TrapJata jata) {
-        jata.pos0 = GetPos(jata.posIdx0);
-        jata.pos1 = GetPos(jata.posIdx1);
-        jata.pos2 = GetPos(jata.posIdx2);
-        jata.pos3 = GetPos(jata.posIdx3);
+    void AssignTrapDataPos(TrapData data) {
+        data.pos0 = GetPos(data.posIdx0);
+        data.pos1 = GetPos(data.posIdx1);
+        data.pos2 = GetPos(data.posIdx2);
+        data.pos3 = GetPos(data.posIdx3);
     }
 
     /// <summary>

@@ -2,28 +2,28 @@ using UnityEngine;
 
 public class LevelMakerUtility
 {
-    public static LevelJata GetDefaultJata()
+    public static LevelFileData GetDefaultData()
     {
-        var dstJata = new LevelJata();
-        dstJata.rescuer = new EntityJata();
-        dstJata.sufferer = new EntityJata();
-        dstJata.helicopter = new EntityJata();
-        return dstJata;
+        var dstData = new LevelFileData();
+        dstData.rescuer = new EntityData();
+        dstData.sufferer = new EntityData();
+        dstData.helicopter = new EntityData();
+        return dstData;
     }
 
     /// <summary>
     /// The JSON overwrites the default data, so missing fields keep their defaults. Bad JSON is
     /// logged and the defaults stay in place. The texture must be readable for GetPixels32 to work.
     /// </summary>
-    public static LevelJata TextureAndJsonToJata(string txt, Texture2D tex)
+    public static LevelFileData TextureAndJsonToData(string txt, Texture2D tex)
     {
-        LevelJata dstJata = GetDefaultJata();
+        LevelFileData dstData = GetDefaultData();
 
         if (txt != null)
         {
             try
             {
-                JsonUtility.FromJsonOverwrite(txt, dstJata);
+                JsonUtility.FromJsonOverwrite(txt, dstData);
             }
             catch
             {
@@ -43,14 +43,14 @@ public class LevelMakerUtility
         LevelMakerLumps lumps = new LevelMakerLumps();
         lumps.ScanLamps(width, height, colors);
 
-        // Return Jata
-        dstJata.width = width;
-        dstJata.height = height;
-        dstJata.layerCount = layerCount;
-        dstJata.grid = farmGrid;
-        dstJata.lumps = lumps.list.ToArray();
+        // Return Data
+        dstData.width = width;
+        dstData.height = height;
+        dstData.layerCount = layerCount;
+        dstData.grid = farmGrid;
+        dstData.lumps = lumps.list.ToArray();
         
-        return dstJata;
+        return dstData;
     }
 
     static int GetLayerCount(int width, int height, Color32[] colors)

@@ -81,7 +81,7 @@ public class LevelManager
             {
                 // default tutor id for pc to -1
                 var levelDataItem = G.levelData.datas[i];
-                var jata = LevelMakerUtility.GetDefaultJata();
+                var data = LevelMakerUtility.GetDefaultData();
                 string levelText = null;
                 if (levelDataItem != null && levelDataItem.txt != null)
                 {
@@ -91,14 +91,14 @@ public class LevelManager
                 {
                     try
                     {
-                        JsonUtility.FromJsonOverwrite(levelText, jata);
+                        JsonUtility.FromJsonOverwrite(levelText, data);
                     }
                     catch
                     {
                         Debug.LogErrorFormat("Wrong Format : " + levelDataItem.name);
                     }
                 }
-                tutorIdxs.Add(jata.tutorID);
+                tutorIdxs.Add(data.tutorID);
                 // default thumb for pc to null
                 thumbs.Add(null);
             }

@@ -141,7 +141,7 @@ public class LocalLevelLoader : MonoBehaviour
         yield return uwr.SendWebRequest();
 
         // Start from defaults, so a missing or malformed file still gives a tutorID.
-        LevelJata jata = LevelMakerUtility.GetDefaultJata();
+        LevelFileData data = LevelMakerUtility.GetDefaultData();
         // Decode txt
         string txt = null;
         if (uwr.isNetworkError || uwr.isHttpError)
@@ -158,7 +158,7 @@ public class LocalLevelLoader : MonoBehaviour
         {
             try
             {
-                JsonUtility.FromJsonOverwrite(txt, jata);
+                JsonUtility.FromJsonOverwrite(txt, data);
             }
             catch
             {
@@ -170,7 +170,7 @@ public class LocalLevelLoader : MonoBehaviour
         // report done.
         if (i < tutorIdxs.Count)
         {
-            tutorIdxs[i] = jata.tutorID;
+            tutorIdxs[i] = data.tutorID;
             scanTutorIdxDoneArr[i] = true;
 
             CheckIsAllDone();

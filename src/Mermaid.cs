@@ -43,12 +43,12 @@ public class Mermaid : MonoBehaviour
         state = State.idle;
     }
 
-    public void SetJata(TrapJata jata)
+    public void SetData(TrapData data)
     {
-        transform.position = jata.pos;
-        transform.localRotation = Quaternion.Euler(0, jata.rotation, 0);
+        transform.position = data.pos;
+        transform.localRotation = Quaternion.Euler(0, data.rotation, 0);
 
-        this.pos0 = jata.pos;
+        this.pos0 = data.pos;
 
         stone0.transform.parent = G.level.trapParent;
         // The rock sits at a fixed offset below and beside each perch.
@@ -56,21 +56,21 @@ public class Mermaid : MonoBehaviour
 
         // A negative posIdx0 means a single perch: no second rock, so Update never triggers a
         // swim.
-        if (jata.posIdx0 >= 0)
+        if (data.posIdx0 >= 0)
         {
-            pos1 = jata.pos0;
+            pos1 = data.pos0;
 
             stone1 = Instantiate(stone0);
             stone1.transform.SetParent(G.level.trapParent);
             stone1.transform.position = pos1 + new Vector3(0.345f, -0.71f, 0);
         }
 
-        heartCount = jata.heartCount;
-        heartBeginAngle = jata.heartBeginAngle;
-        heartFlyDis = jata.heartFlyDis;
-        heartFlySpeed = jata.heartFlySpeed;
-        heartShootTime = jata.heartShootTime;
-        swimTime = jata.swimTime;
+        heartCount = data.heartCount;
+        heartBeginAngle = data.heartBeginAngle;
+        heartFlyDis = data.heartFlyDis;
+        heartFlySpeed = data.heartFlySpeed;
+        heartShootTime = data.heartShootTime;
+        swimTime = data.swimTime;
 
         // Starts 0.2 s short of the interval, so the first ring comes 0.2 s into the rescue phase.
         shootHeartTick = heartShootTime - 0.2f;

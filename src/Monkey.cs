@@ -71,18 +71,18 @@ public class Monkey : MonoBehaviour, IRestart
         heartIcon.SetActive(false);
     }
 
-    public void SetJata(TrapJata jata)
+    public void SetData(TrapData data)
     {
-        transform.position = jata.pos;
-        transform.rotation = Quaternion.Euler(0, jata.rotation, 0);
+        transform.position = data.pos;
+        transform.rotation = Quaternion.Euler(0, data.rotation, 0);
 
-        targetPos = jata.pos0;
+        targetPos = data.pos0;
 
         Vector3 forward = targetPos;
         forward.y = monkey.transform.position.y;
         monkey.transform.LookAt(forward);
 
-        // Levels loaded through SetJata always use the pounce pattern.
+        // Levels loaded through SetData always use the pounce pattern.
         pattern = 1;
     }
 

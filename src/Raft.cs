@@ -39,18 +39,18 @@ public class Raft : MonoBehaviour
     public PortalFind portalFind0;
     public PortalFind portalFind1;
 
-    public void SetJata(TrapJata jata)
+    public void SetData(TrapData data)
     {
-        transform.position = jata.pos;
-        transform.localRotation = Quaternion.Euler(0, jata.rotation, 0);
+        transform.position = data.pos;
+        transform.localRotation = Quaternion.Euler(0, data.rotation, 0);
 
-        // The starting pose is shore 0; the jata's pos0 is shore 1, and each shore is tied to its
+        // The starting pose is shore 0; the data's pos0 is shore 1, and each shore is tied to its
         // nearest existing goal.
         goal0 = G.goals.GetNearestGoal(transform.position);
         pos0 = transform.position;
 
-        goal1 = G.goals.GetNearestGoal(jata.pos0);
-        pos1 = jata.pos0;
+        goal1 = G.goals.GetNearestGoal(data.pos0);
+        pos1 = data.pos0;
 
         goal = Instantiate(G.prefab.goal);
         goal.transform.SetParent(transform, true);

@@ -30,11 +30,11 @@ public class RehearsalModule : MonoBehaviour
         farmGroup = G.level.farmGroup;
     }
 
-    public void SetJata (LevelJata jata)
+    public void SetData (LevelFileData data)
     {
         // A value of 0 means automatic: follow the camera only when the map is larger than 20 by
         // 36 quads.
-        if (jata.cameraFollow == 0) { // 自动
+        if (data.cameraFollow == 0) { // 自动
             if (farmGroup.quadNumX > 20 || farmGroup.quadNumY > 36) {
                 doCamFollow = true;
             }
@@ -42,16 +42,16 @@ public class RehearsalModule : MonoBehaviour
                 doCamFollow = false;
             }
         }
-        else if (jata.cameraFollow == 1) { // 关
+        else if (data.cameraFollow == 1) { // 关
             doCamFollow = false;
         }
         else { // 开
             doCamFollow = true;
         }
 
-        helpMePos = jata.helpMePos;
-        helpMeDirH = jata.helpMeDirH;
-        helpMeDirV = jata.helpMeDirV;
+        helpMePos = data.helpMePos;
+        helpMeDirH = data.helpMeDirH;
+        helpMeDirV = data.helpMeDirV;
     }
 
     DG.Tweening.Tween cameraTween;

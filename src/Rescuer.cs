@@ -118,13 +118,13 @@ public class Rescuer : MonoBehaviour
         }      
     }
 
-    public void SetJata(EntityJata jata)
+    public void SetData(EntityData data)
     {
-        transform.localScale = Vector3.one * jata.scale;
-        // Only the leader takes its restart rotation from the jata; the follower keeps the
+        transform.localScale = Vector3.one * data.scale;
+        // Only the leader takes its restart rotation from the data; the follower keeps the
         // rotation it had at Awake.
         if (isLeader)
-            originRot = Quaternion.Euler(0, jata.rotation, 0);
+            originRot = Quaternion.Euler(0, data.rotation, 0);
     }
 
     private void Start()

@@ -61,15 +61,15 @@ public class Shark : MonoBehaviour, IRestart
     /// Level data overrides the inspector values; originPos is reset here because Awake captured
     /// the prefab position.
     /// </summary>
-    public void SetJata(TrapJata jata)
+    public void SetData(TrapData data)
     {
-        originPos = transform.position = jata.pos;
-        targetPos = jata.pos0;
-        areaRadius = jata.swimRadius;
-        speed = jata.speed;
-        pattern = jata.pattern;
-        swimTarget = jata.pos1;
-        radius = jata.radius;
+        originPos = transform.position = data.pos;
+        targetPos = data.pos0;
+        areaRadius = data.swimRadius;
+        speed = data.speed;
+        pattern = data.pattern;
+        swimTarget = data.pos1;
+        radius = data.radius;
     }
 
     void Update()

@@ -28,13 +28,13 @@ public class SteamArea : MonoBehaviour, IRestart
         shapes = GetComponentsInChildren<SteamShape>();
     }
 
-    public void SetJata(TrapJata jata)
+    public void SetData(TrapData data)
     {
         // Any negative flip value mirrors the area on X.
-        bool isFlip = jata.flip < 0;
-        transform.position = jata.pos;
-        transform.localScale = new Vector3(isFlip ? -1 : 1, 1, 1) * jata.scale;
-        transform.localRotation = Quaternion.Euler(0f, jata.rotation, 0f);
+        bool isFlip = data.flip < 0;
+        transform.position = data.pos;
+        transform.localScale = new Vector3(isFlip ? -1 : 1, 1, 1) * data.scale;
+        transform.localRotation = Quaternion.Euler(0f, data.rotation, 0f);
 
         foreach (var img in imgs)
         {

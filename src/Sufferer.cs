@@ -26,7 +26,7 @@ public class Sufferer : MonoBehaviour
         originRot = transform.rotation;
     }
 
-    public void SetJata(EntityJata jata)
+    public void SetData(EntityData data)
     {
         // The theme picks the default skin: theme 0 shows the beach man and theme 1 the ice man. A
         // matching skin name overrides it, and any other theme or name falls back to 0.
@@ -35,15 +35,15 @@ public class Sufferer : MonoBehaviour
             visibleIdx = 0;
         else if (G.level.theme == 1)
             visibleIdx = 1;
-        if (jata.skinName == "beach")
+        if (data.skinName == "beach")
             visibleIdx = 0;
-        if (jata.skinName == "ice")
+        if (data.skinName == "ice")
             visibleIdx = 1;
-        if (jata.skinName == "girl")
+        if (data.skinName == "girl")
             visibleIdx = 2;
-        if (jata.skinName == "penguin")
+        if (data.skinName == "penguin")
             visibleIdx = 3;
-        if (jata.skinName == "mermaid")
+        if (data.skinName == "mermaid")
             visibleIdx = 4;
 
         beachMan.SetActive(visibleIdx == 0);
@@ -59,8 +59,8 @@ public class Sufferer : MonoBehaviour
         if (visibleIdx == 1) anim = iceMan.GetComponent<Animator>();
 
         // Only the rotation is taken from the data; the position stays as captured in Awake.
-        originRot = Quaternion.Euler(0, jata.rotation, 0f);
-        transform.localScale = Vector3.one * jata.scale;
+        originRot = Quaternion.Euler(0, data.rotation, 0f);
+        transform.localScale = Vector3.one * data.scale;
     }
 
     void Start()

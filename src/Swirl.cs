@@ -30,11 +30,11 @@ public class Swirl : MonoBehaviour
         MyGizmos.DrawCircle(transform.position, radius * transform.localScale.x, Color.blue);
     }
 
-    public void SetJata(TrapJata jata)
+    public void SetData(TrapData data)
     {
         // Lifted 0.5 above the data position, and the data scale is used as the radius.
-        transform.position = new Vector3(jata.pos.x, jata.pos.y + 0.5f, jata.pos.z);
-        radius = jata.scale;
+        transform.position = new Vector3(data.pos.x, data.pos.y + 0.5f, data.pos.z);
+        radius = data.scale;
     }
 
     void Update()

@@ -39,32 +39,32 @@ public class Tako : MonoBehaviour
         doLookAtRange = true;
     }
 
-    public void SetJata(TrapJata jata)
+    public void SetData(TrapData data)
     {
-        transform.position = jata.pos;
-        if(jata.posIdx0 >= 0)
+        transform.position = data.pos;
+        if(data.posIdx0 >= 0)
         {
-            areaList.Add(jata.pos0);
+            areaList.Add(data.pos0);
             // A negative per-area radius means use the shared default radius.
-            radiusList.Add(jata.radius0>=0f ? jata.radius0 : jata.radius);
+            radiusList.Add(data.radius0>=0f ? data.radius0 : data.radius);
         }
-        if (jata.posIdx1 >= 0)
+        if (data.posIdx1 >= 0)
         {
-            areaList.Add(jata.pos1);
-            radiusList.Add(jata.radius1 >= 0f ? jata.radius1 : jata.radius);
+            areaList.Add(data.pos1);
+            radiusList.Add(data.radius1 >= 0f ? data.radius1 : data.radius);
         }
-        if (jata.posIdx2 >= 0)
+        if (data.posIdx2 >= 0)
         {
-            areaList.Add(jata.pos2);
-            radiusList.Add(jata.radius2 >= 0f ? jata.radius2 : jata.radius);
+            areaList.Add(data.pos2);
+            radiusList.Add(data.radius2 >= 0f ? data.radius2 : data.radius);
         }
-        if (jata.posIdx3 >= 0)
+        if (data.posIdx3 >= 0)
         {
-            areaList.Add(jata.pos3);
-            radiusList.Add(jata.radius3 >= 0f ? jata.radius3 : jata.radius);
+            areaList.Add(data.pos3);
+            radiusList.Add(data.radius3 >= 0f ? data.radius3 : data.radius);
         }
-        areaRadius = jata.radius;
-        isUndead = jata.isUndead;
+        areaRadius = data.radius;
+        isUndead = data.isUndead;
     }
 
     void Update()

@@ -30,10 +30,10 @@ public class Tornado : MonoBehaviour, IRestart
         originPos = transform.position;
     }
 
-    public void SetJata(TrapJata jata)
+    public void SetData(TrapData data)
     {
-        originPos = transform.position = jata.pos;
-        wanderPos = jata.pos0;
+        originPos = transform.position = data.pos;
+        wanderPos = data.pos0;
     }
 
     void Start()

@@ -47,29 +47,29 @@ public class Vulcano : MonoBehaviour, IRestart {
 	public void Restart() {
 	}
 
-	public void SetJata(TrapJata jata) {
-		transform.position = jata.pos;
-		model.transform.localRotation = Quaternion.Euler(0,jata.rotation,0);
-		model.transform.localScale = Vector3.one * jata.scale * 0.1f;
+	public void SetData(TrapData data) {
+		transform.position = data.pos;
+		model.transform.localRotation = Quaternion.Euler(0,data.rotation,0);
+		model.transform.localScale = Vector3.one * data.scale * 0.1f;
 		// The fire point scales with the trap so rocks still leave from the crater mouth at any
 		// size.
-		firePos.transform.localPosition = originFirePos * jata.scale;
-		rangeMin = jata.radiusMin;
-		rangeMax = jata.radiusMax;
-		angleStart = jata.angleMin;
-		angleEnd = jata.angleMax;
-		pattern = jata.pattern;
-		interval0 = jata.interval0;
-		interval1 = jata.interval1;
+		firePos.transform.localPosition = originFirePos * data.scale;
+		rangeMin = data.radiusMin;
+		rangeMax = data.radiusMax;
+		angleStart = data.angleMin;
+		angleEnd = data.angleMax;
+		pattern = data.pattern;
+		interval0 = data.interval0;
+		interval1 = data.interval1;
 
 		if (pattern == 0) {
 			// Zero interval or amount in burst mode falls back to 2 seconds and 6 rocks.
 			interval0 = Mathf.Approximately(interval0,0) ? 2f : interval0;
-			rockAmount = Mathf.Approximately(jata.rockAmount,0) ? 6f : jata.rockAmount;
+			rockAmount = Mathf.Approximately(data.rockAmount,0) ? 6f : data.rockAmount;
 		}
 
 		if (pattern == 1) {
-			rockAmount = jata.rockAmount;
+			rockAmount = data.rockAmount;
 			// Stream mode spreads rockAmount rocks over each second, e.g. 4 gives one rock every
 			// 0.25 s; a zero amount makes this infinite.
 			continuousInterval = 1 / rockAmount;

@@ -15,13 +15,13 @@ public class CallerTests : GameTest
     }
 
     /// <summary>Level 1 as its files give it, with a vulcano (and its trap lump) added by the caller.</summary>
-    static LevelJata VulcanoLevel()
+    static LevelFileData VulcanoLevel()
     {
-        var jata = LevelMakerUtility.TextureAndJsonToJata(G.levelData.datas[0].txt.text,
+        var data = LevelMakerUtility.TextureAndJsonToData(G.levelData.datas[0].txt.text,
             Resources.Load<Texture2D>(LocalLevelLoader.levelDataPathInGame + "Level1"));
-        jata.lumps = jata.lumps.Append(new Lump { type = LumpType.trap, minX = 40, maxX = 44, minY = 20, maxY = 24 }).ToArray();
-        jata.traps = new[] { new TrapJata { type = "vulcano", radiusMin = 1, radiusMax = 3, angleMax = 90 } };
-        return jata;
+        data.lumps = data.lumps.Append(new Lump { type = LumpType.trap, minX = 40, maxX = 44, minY = 20, maxY = 24 }).ToArray();
+        data.traps = new[] { new TrapData { type = "vulcano", radiusMin = 1, radiusMax = 3, angleMax = 90 } };
+        return data;
     }
 
     [Fact]
@@ -109,10 +109,10 @@ public class CallerTests : GameTest
     }
 
     [Fact]
-    public void JataTestLogsTheSampleLevelJson()
+    public void DataTestLogsTheSampleLevelJson()
     {
         Boot();
-        new GameObject("JataTest").AddComponent<JataTest>();
+        new GameObject("DataTest").AddComponent<DataTest>();
         GameHost.Step();
         var json = JObject.Parse(Engine.log.Last(l => l.StartsWith("{")));
         Assert.Equal(new[] { "vulcano", "steam" }, json["traps"].Select(t => (string)t["type"]));

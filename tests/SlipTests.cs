@@ -45,7 +45,7 @@ public class SlipTests : GameTest
         img.transform.localPosition = new Vector3(1, 0.3f, 2);
         area.imgs = new[] { img };
 
-        area.SetJata(new TrapJata { pos = new Vector3(4, 0, 5), scale = 2 });
+        area.SetData(new TrapData { pos = new Vector3(4, 0, 5), scale = 2 });
 
         Assert.Equal(-0.49f, img.transform.position.y, 4);
         Assert.Equal(new Vector3(6, 0, 9).x, img.transform.position.x, 4);

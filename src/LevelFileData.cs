@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 [Serializable]
-public class LevelJata
+public class LevelFileData
 {
     public int width;
     public int height;
@@ -32,14 +32,14 @@ public class LevelJata
     public int helpMeDirH = 1;
     public int helpMeDirV = 1;
 
-    public EntityJata helicopter;
-    public EntityJata rescuer;
-    public EntityJata sufferer;
-    public TrapJata[] traps;
+    public EntityData helicopter;
+    public EntityData rescuer;
+    public EntityData sufferer;
+    public TrapData[] traps;
 }
 
 [Serializable]
-public class TrapJata : EntityJata
+public class TrapData : EntityData
 {
     public string type;
 
@@ -80,7 +80,7 @@ public class TrapJata : EntityJata
     public float rotation2;
     public float rotation3; //方向
 
-    public float rotateInterval0; //被jata导出
+    public float rotateInterval0; //被data导出
     public float rotateInterval1;
     public float rotateInterval2;
     public float rotateInterval3;

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 [Serializable]
-public class EntityJata
+public class EntityData
 {
     public Vector3Ser pos;
     public float rotation;

@@ -1,25 +1,25 @@
 using UnityEngine;
 
-public class JataTest : MonoBehaviour {
+public class DataTest : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
         // Builds a small sample level and logs its pretty-printed JSON to show the serialized
         // layout.
-        var level = new LevelJata();
+        var level = new LevelFileData();
         level.cameraFollow = 0;
 
-        level.helicopter = new EntityJata()
+        level.helicopter = new EntityData()
         {
             rotation = 0,
         };
 
         // Only the fields set here differ from the defaults in the output.
-        level.traps = new TrapJata[2];
-        level.traps[0] = new TrapJata()
+        level.traps = new TrapData[2];
+        level.traps[0] = new TrapData()
         {
             type = "vulcano"
         };
-        level.traps[1] = new TrapJata()
+        level.traps[1] = new TrapData()
         {
             type = "steam"
         };
