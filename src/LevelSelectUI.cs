@@ -96,21 +96,21 @@ public class LevelSelectUI : MonoBehaviour
                 // as levelIdxs.
                 int tutorIdx = tutorIdxs[i];
                 Texture2D thumb = thumbs[i];
-                bool isTutorHidden = false;
-                // A slot's tutorial is hidden when any other listed level shares the same tutorial
-                // index, so every copy of a shared tutorial is hidden, not just the later ones.
+                bool hasDuplicateTutorIdx = false;
+                // A slot's tutorial id is marked when any other listed level shares the same tutorial
+                // index, so every copy of a shared tutorial is marked, not just the later ones.
                 for (int j = 0; j < slots.Count; ++j)
                 {
                     // j < idxs.Count skips pooled slots that are beyond the current list.
                     if (j < idxs.Count && i != j && tutorIdx == tutorIdxs[j])
                     {
-                        isTutorHidden = true;
+                        hasDuplicateTutorIdx = true;
                         break;
                     }
                 }
 
                 slot.gameObject.SetActive(true);
-                slot.Set(this, realIdx, tutorIdx, thumb, isTutorHidden);
+                slot.Set(this, realIdx, tutorIdx, thumb, hasDuplicateTutorIdx);
             }
             else
             {

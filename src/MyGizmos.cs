@@ -60,12 +60,12 @@ public class MyGizmos {
 	public static void DrawPolygon(Vector3 position, float radius, int points, Color color) {
 		if (!GizmoManager.Show) { return; }
 		// 多边形 的 每个边的 夹角值 = 360 / 多边形边数
-		float ageSize = 360f / points;
+		float angleSize = 360f / points;
 		for (int i = 0; i < points; i++) {
-			float x0 = Mathf.Cos(ageSize * i * Mathf.Deg2Rad) * radius;
-			float z0 = Mathf.Sin(ageSize * i * Mathf.Deg2Rad) * radius;
-			float x1 = Mathf.Cos(ageSize * (i + 1) * Mathf.Deg2Rad) * radius;
-			float z1 = Mathf.Sin(ageSize * (i + 1) * Mathf.Deg2Rad) * radius;
+			float x0 = Mathf.Cos(angleSize * i * Mathf.Deg2Rad) * radius;
+			float z0 = Mathf.Sin(angleSize * i * Mathf.Deg2Rad) * radius;
+			float x1 = Mathf.Cos(angleSize * (i + 1) * Mathf.Deg2Rad) * radius;
+			float z1 = Mathf.Sin(angleSize * (i + 1) * Mathf.Deg2Rad) * radius;
 			Vector3 p0 = new Vector3(x0, 0, z0);
 			Vector3 p1 = new Vector3(x1, 0, z1);
 			DrawLine(position + p0, position + p1, color);

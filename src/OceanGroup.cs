@@ -37,11 +37,11 @@ public class OceanGroup : MonoBehaviour
             float sizeW = worldW + 32;
             float sizeH = worldH + 48;
 
-            int petting = 1;
+            int showShore = 1;
 
             float scale = 0.8f;
 
-            if(petting != 0)
+            if(showShore != 0)
             {
                 ocean_dynamic.transform.localPosition =
                     new Vector3(worldW * 0.5f, -0.18f, worldH * 0.5f);
@@ -61,7 +61,7 @@ public class OceanGroup : MonoBehaviour
             // Scale is set after Generate; the 0.8 used in the count assumes this exact scale.
             ocean_dynamic.transform.localScale = new Vector3(scale, 1, scale);
 
-            if(petting != 0)
+            if(showShore != 0)
             {
                 ocean_dynamic.material.SetColor("_ShoreColor", Color.white);
             }

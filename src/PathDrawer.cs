@@ -68,9 +68,9 @@ public class PathDrawer : MonoBehaviour
     {
         Gizmos.color = Color.red;
         for (int i = 0; i < posList.Count - 1; i++) {
-            var p1 = posList[i];
-            var p0 = posList[i+1];
-            Gizmos.DrawLine(p1, p0);
+            var p0 = posList[i];
+            var p1 = posList[i+1];
+            Gizmos.DrawLine(p0, p1);
         }
     }
 }

@@ -85,10 +85,10 @@ public class PathRecorder : MonoBehaviour, IRestart
         {
             for (int i = 1; i < posList.Count; i++)
             {
-                float disGap = lenList[i - 1];
-                if (disGap < dis)
+                float len = lenList[i - 1];
+                if (len < dis)
                 {
-                    dis -= disGap;
+                    dis -= len;
                     continue;
                 }
                 else
@@ -117,10 +117,10 @@ public class PathRecorder : MonoBehaviour, IRestart
             Vector3 ret = posList[0];
             for (int i = posList.Count - 1; i >= 1; i--)
             {
-                float disGap = lenList[i - 1];
-                if (disGap < dis)
+                float len = lenList[i - 1];
+                if (len < dis)
                 {
-                    dis -= disGap;
+                    dis -= len;
                     continue;
                 }
                 else

@@ -210,11 +210,11 @@ public class Raft : MonoBehaviour
     {
         // Speed is 4 units per second while rescuing and backSpeed on the way back; a 12-unit
         // crossing takes 3 s or 1.5 s at the default 8.
-        float dist = 4;
+        float speed = 4;
         if (G.level.state == LevelState.back)
-            dist = backSpeed;
+            speed = backSpeed;
         float len = Vector3.Distance(pos0, pos1);
-        float time = len / dist;
+        float time = len / speed;
         float tick = 0;
 
         var rotation = guest.transform.rotation;

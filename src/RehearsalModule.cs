@@ -80,7 +80,7 @@ public class RehearsalModule : MonoBehaviour
 
                 float wm = farmGroup.quadNumX * farmGroup.quadScale;
                 float hm = farmGroup.quadNumY * farmGroup.quadScale;
-                var genex = new Vector3(wm * 0.5f, 0, hm * 0.4f);
+                var framingPos = new Vector3(wm * 0.5f, 0, hm * 0.4f);
 
                 camFollower.pattern = CameraFollower.Pattern.from_to;
                 camFollower.fromPos = sufferer.transform.position;
@@ -88,7 +88,7 @@ public class RehearsalModule : MonoBehaviour
                 camFollower.toPos = (rescuer0.transform.position + rescuer1.transform.position) / 2f;
                 camFollower.toPos.x = 8;
                 // The end view is pulled at most 10 units toward the map's framing point.
-                camFollower.toPos = Vector3.MoveTowards(camFollower.toPos, genex, 10);
+                camFollower.toPos = Vector3.MoveTowards(camFollower.toPos, framingPos, 10);
                 camFollower.offsetScale = 1;
                 camFollower.shiftValue = 0;
                 camFollower.RefreshCamPos(-1);

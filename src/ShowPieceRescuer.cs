@@ -200,33 +200,33 @@ public class ShowPieceRescuer : MonoBehaviour
         if (currBone == null)
             return;
 
-        Transform limbL;
-        Transform limbR = stretcherL;
-        limbL = currBone.upperArmL;
-        if (limbL && limbR)
+        Transform bone;
+        Transform target = stretcherL;
+        bone = currBone.upperArmL;
+        if (bone && target)
         {
-            limbL.LookAt(limbR.transform.position);
-            limbL.localRotation *= Quaternion.Euler(180, -90, 0);
+            bone.LookAt(target.transform.position);
+            bone.localRotation *= Quaternion.Euler(180, -90, 0);
         }
-        limbL = currBone.lowerArmL;
-        if (limbL && limbR)
+        bone = currBone.lowerArmL;
+        if (bone && target)
         {
-            limbL.LookAt(limbR.transform.position);
-            limbL.localRotation *= Quaternion.Euler(180, -90, 0);
+            bone.LookAt(target.transform.position);
+            bone.localRotation *= Quaternion.Euler(180, -90, 0);
         }
 
-        limbR = stretcherR;
-        limbL = currBone.upperArmR;
-        if (limbL && limbR)
+        target = stretcherR;
+        bone = currBone.upperArmR;
+        if (bone && target)
         {
-            limbL.LookAt(limbR.transform.position);
-            limbL.localRotation *= Quaternion.Euler(180, -90, 180);
+            bone.LookAt(target.transform.position);
+            bone.localRotation *= Quaternion.Euler(180, -90, 180);
         }
-        limbL = currBone.lowerArmR;
-        if (limbL && limbR)
+        bone = currBone.lowerArmR;
+        if (bone && target)
         {
-            limbL.LookAt(limbR.transform.position);
-            limbL.localRotation *= Quaternion.Euler(180, -90, 180);
+            bone.LookAt(target.transform.position);
+            bone.localRotation *= Quaternion.Euler(180, -90, 180);
         }
     }
 

@@ -140,8 +140,8 @@ public class SteamArea : MonoBehaviour, IRestart
         if (pathInfo.posList.Count > 0)
         {
             //候補地リストから1つ選ぶ
-            int g = Random.Range(0, pathInfo.posList.Count);
-            Vector3 pos = pathInfo.posList[g];
+            int idx = Random.Range(0, pathInfo.posList.Count);
+            Vector3 pos = pathInfo.posList[idx];
             // Raised slightly above the ground, which avoids z-fighting with the floor.
             pos.y = 0.02f;
 

@@ -127,8 +127,8 @@ public class Swirl : MonoBehaviour
 
     public List<Rigidbody> CreateScraps(int count)
     {
-        Collider[] g = new Collider[1];
-        int wallLayer = LayerMask.GetMask("Floor");
+        Collider[] floorColliders = new Collider[1];
+        int floorMask = LayerMask.GetMask("Floor");
         var rigids = new List<Rigidbody>();
 
         for (int i = 0; i < count; i++)
@@ -137,7 +137,7 @@ public class Swirl : MonoBehaviour
             Vector3 p = transform.position + offset;
             p.y = -0.25f;
             // Debris is spawned only where a 0.1 sphere touches the Floor layer.
-            int num = Physics.OverlapSphereNonAlloc(p, 0.1f, g, wallLayer);
+            int num = Physics.OverlapSphereNonAlloc(p, 0.1f, floorColliders, floorMask);
             if (num > 0)
             {
                 var scrap = Instantiate(scrapPrefab);

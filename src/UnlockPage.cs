@@ -58,10 +58,10 @@ public class UnlockPage : MonoBehaviour
         confetti.SetActive(false);
         // Width over height as a float, so portrait screens do not truncate to 0. For example,
         // 1080/1920 = 0.5625, which is not above 0.7.
-        bool isTall = 1f * Screen.width / Screen.height > 0.7f;
-        (getBtn.transform as RectTransform).anchoredPosition = new Vector2(0, isTall ? 334 : 334);
-        (playBtn.transform as RectTransform).anchoredPosition = new Vector2(0, isTall ? 334 : 334);
-        (noThanksBtn.transform as RectTransform).anchoredPosition = new Vector2(0, isTall ? 242 : 242);
+        bool isWide = 1f * Screen.width / Screen.height > 0.7f;
+        (getBtn.transform as RectTransform).anchoredPosition = new Vector2(0, isWide ? 334 : 334);
+        (playBtn.transform as RectTransform).anchoredPosition = new Vector2(0, isWide ? 334 : 334);
+        (noThanksBtn.transform as RectTransform).anchoredPosition = new Vector2(0, isWide ? 242 : 242);
     }
 
     private void OnEnable()
