@@ -45,8 +45,7 @@ public class FarmPaint : MonoBehaviour {
     float rayDistance;
     // The drag point is projected onto the ground plane at y = 0.
     plane.Raycast(ray,out rayDistance); 
-    var mousePos = ray.GetPoint(rayDistance);
-    return mousePos;
+    return ray.GetPoint(rayDistance);
   }
 
   private void Update() {

@@ -172,7 +172,6 @@ public class Level : MonoBehaviour,IRestart
 
         // Keeps move-distance updates off for 0.04 s while the new run settles.
         Invoke(nameof(_DelayRestart), 0.04f);
-        G.levelManager.GetCurrentLevelIdx();
     }
     void _DelayRestart()
     {
@@ -276,15 +275,6 @@ public class Level : MonoBehaviour,IRestart
     {
         if (!isGameWin) {
             isGameWin = true;
-            G.levelManager.GetCurrentLevelIdx();
-            if (Application.isMobilePlatform)
-            {
-                if (!G.record.hasReviewed)
-                {
-                    G.levelManager.GetCurrentLevelIdx();
-                }
-                G.levelManager.GetCurrentLevelIdx();
-            }
 
              StartCoroutine(_GameWin());
         }
@@ -349,7 +339,6 @@ public class Level : MonoBehaviour,IRestart
             isGameLose = true;
 
             StartCoroutine(_GameLose());
-            G.levelManager.GetCurrentLevelIdx();
         }
     }
 

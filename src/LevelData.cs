@@ -11,11 +11,9 @@ public class LevelData : ScriptableObject {
 			if (item == null || item.txt == null) { continue; }
 			string name = item.txt.name;
 			item.name = name;
-			string name2 = name;
 			// Assumes asset names have a 5-character prefix followed by a number; anything else
 			// makes int.Parse throw.
-			name2 = name2.Substring(5);
-			item.levelIdx = int.Parse(name2);
+			item.levelIdx = int.Parse(name.Substring(5));
 		}
 	}
 }

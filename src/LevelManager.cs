@@ -113,17 +113,17 @@ public class LevelManager
     /// </summary>
     private void ScanLoopLevelIdxs() {
         loopLevelIdxs.Clear();
-        for (int i = 3; i < G.currMaxLevelIdx; i ++) {
+        for (int i = G.skipedLevelCount; i < G.currMaxLevelIdx; i ++) {
             if (i % 3 == 0) {
                 loopLevelIdxs.Add(i);
             }
         }
-        for (int i = 3; i < G.currMaxLevelIdx; i ++) {
+        for (int i = G.skipedLevelCount; i < G.currMaxLevelIdx; i ++) {
             if (i % 3 == 1) {
                 loopLevelIdxs.Add(i);
             }
         }
-        for (int i = 3; i < G.currMaxLevelIdx; i ++) {
+        for (int i = G.skipedLevelCount; i < G.currMaxLevelIdx; i ++) {
             if (i % 3 == 2) {
                 loopLevelIdxs.Add(i);
             }
@@ -214,7 +214,7 @@ public class LevelManager
         if (levelIdx <= G.currMaxLevelIdx) {
             return levelIdx - 1;
         }
-        int loopIdx = ((levelIdx - G.currMaxLevelIdx - 1) % (G.currMaxLevelIdx - 3));
+        int loopIdx = ((levelIdx - G.currMaxLevelIdx - 1) % (G.currMaxLevelIdx - G.skipedLevelCount));
         return loopLevelIdxs[loopIdx];
     }
 
@@ -288,8 +288,7 @@ public class LevelManager
     /// result screen.
     /// </summary>
     public void PreSaveNextLevelIdx() {
-        int nextLevelIdx = currLevelIdx;
-        nextLevelIdx += 1;
+        int nextLevelIdx = currLevelIdx + 1;
         Debug.Log("储存关卡数据+PreSaveNextLevelIdx：" + currLevelIdx);
         MyPlayerPrefs.SetInt("CurrLevelIdx", nextLevelIdx);
     }

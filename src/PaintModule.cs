@@ -77,8 +77,7 @@ public class PaintModule : MonoBehaviour
             }
             
             var p0 = new Vector2(tempMouseWorldPos.x, tempMouseWorldPos.z);
-            var p1 = pos;
-            if (Vector2.SqrMagnitude(p0 - p1) < 2f) {
+            if (Vector2.SqrMagnitude(p0 - pos) < 2f) {
                 prepareTutorIdx = tutorIdx;
                 prepareAnimIdx = animIdx;
             }

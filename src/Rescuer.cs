@@ -534,8 +534,7 @@ public class Rescuer : MonoBehaviour
 
             if (go.CompareTag("Swirl"))
             {
-                var swirl = go.GetComponent<Swirl>();
-                this.swirl = swirl;
+                this.swirl = go.GetComponent<Swirl>();
                 team.CheckSwirl();
             }
         }

@@ -155,7 +155,7 @@ public class RescuerTeam : MonoBehaviour
                         var pos = rescuer0.transform.position;
                         // Charmed rescuers walk toward the mermaid at half moveSpeed; with
                         // moveSpeed 10 that is 5 units per second.
-                        pos = Vector3.MoveTowards(pos, mermaid.transform.position, moveSpeed * 1.0f * 0.5f * Time.deltaTime);
+                        pos = Vector3.MoveTowards(pos, mermaid.transform.position, moveSpeed * 0.5f * Time.deltaTime);
                         rescuer0.transform.position = pos;
                         if (!IsOnFloor(pos))
                         {
@@ -165,7 +165,7 @@ public class RescuerTeam : MonoBehaviour
                     if (!rescuer1.isDead)
                     {
                         var pos = rescuer1.transform.position;
-                        pos = Vector3.MoveTowards(pos, mermaid.transform.position, moveSpeed * 1.0f * 0.5f * Time.deltaTime);
+                        pos = Vector3.MoveTowards(pos, mermaid.transform.position, moveSpeed * 0.5f * Time.deltaTime);
                         rescuer1.transform.position = pos;
                         if (!IsOnFloor(pos))
                         {

@@ -28,7 +28,6 @@ public class ScreenCapture : MonoBehaviour
 
     public IEnumerator _TakeScreenShot()
     {
-        _ = GizmoManager.Show;
         GizmoManager.Show = false;
         yield return new WaitForEndOfFrame();
     }

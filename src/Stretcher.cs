@@ -105,16 +105,14 @@ public class Stretcher : MonoBehaviour
 
             if (isCarrySufferer)
             {
-                Vector3 mPos = transform.position;
-                sufferer.transform.position = mPos;
+                sufferer.transform.position = transform.position;
                 // The victim lies facing opposite to the stretcher's look direction.
                 sufferer.transform.rotation = transform.rotation * Quaternion.Euler(0f,180f,0f);
             }
 
             if (carriedObj)
             {
-                Vector3 mPos = transform.position;
-                carriedObj.transform.position = mPos;
+                carriedObj.transform.position = transform.position;
             }
         }
     }

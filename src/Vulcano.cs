@@ -120,7 +120,7 @@ public class Vulcano : MonoBehaviour, IRestart {
 			rock = rockPoolList[lastIndex];
 			rockPoolList.RemoveAt(lastIndex);
 		} else {
-			rock = Instantiate(rockPrefab) as GameObject;
+			rock = Instantiate(rockPrefab);
 		}
 		return rock;
 	}
